@@ -1,0 +1,6 @@
+using UnityEngine;
+using OnePF;
+
+public class ITunesEventListener : MonoBehaviour { 
+	public InAppPurchaseApple inAppManager;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class InventoryListener : MonoBehaviour
+{
+	public abstract void UpdateInventory(int count);
+}
