@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using FenvaVel.Unity;
-using FenvaVel.Unity.Editor.Gizmos;
+using static FenvaVel.Unity.Editor.Gizmos;
 
 using Debug = FenvaVel.Debug;
 

@@ -153,7 +153,7 @@ public class AudioSettings : MonoBehaviour {
 		Debug.Assert( label.Category.Equals("Audio") == yes, "Unexpected category in UserSettings callback '"+label.Category+"'!" );
 		if (label.Category.Equals("Audio") ) {
 			if (label.Setting.Equals("Mute")) {
-				m_mute = (bool)value;
+				m_mute = music_mute = sfx_mute = (bool)value;
 			} else if (label.Setting.Equals("Master Volume")) {
 				m_masterVolume = (float)value;
 			} else if (label.Setting.Equals("Sfx Volume")) {

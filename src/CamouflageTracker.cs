@@ -1,6 +1,6 @@
 using UnityEngine;
 using Squid;
-using FenvaVel.Unity.Types;
+using static FenvaVel.Unity.Types;
 
 /// <summary>
 /// Tints the squid's Appearance while it sits in a camouflage spot; the tint only shows when the

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using FenvaVel.Unity.Editor;
-using ShaderParameter = Squid.Shader.Parameter;
 
 /// <summary>
 /// Handles the caustic effect of an object.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Squid;
-using FenvaVel.Unity.Types;
+using static FenvaVel.Unity.Types;
 using Debug = FenvaVel.Debug;
 
 /// <summary>

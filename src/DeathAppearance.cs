@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using FenvaVel.Unity.Editor;
-using ShaderParameter = Squid.Shader.Parameter;
 
 /// <summary>
 /// Contains death appearance information for a single mesh/shader interface.

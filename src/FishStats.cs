@@ -6,10 +6,9 @@ using FenvaVel;
 using FenvaVel.Unity;
 using FenvaVel.Unity.Editor;
 using FenvaVel.Unity.Math;
-using FenvaVel.Unity.Types;
+using static FenvaVel.Unity.Types;
 using FenvaVel.Unity.UI.Exp;
-using Squid.Creature;
-using Squid.Creature.Remodule;
+using static Squid.Creature;
 using Squid.Nis;
 using Squid.Tiers;
 using Squid.World;
@@ -18,7 +17,8 @@ using Color = UnityEngine.Color;
 using Debug = FenvaVel.Debug;
 using Random = UnityEngine.Random;
 using Squid.Audio;
-using FenvaVel.Unity.Editor.Gizmos;
+using static FenvaVel.Unity.Editor.Gizmos;
+using Gizmos = UnityEngine.Gizmos;
 
 /// <summary>
 /// Drives one creature's behaviour: fleeing, hiding, returning, hypnosis, and predator lurk,
@@ -1118,7 +1118,7 @@ private Activity FindIdleJob()
     Activity lastIdleJob = null;
 
     if (HasGrade) {
-        Squid.Occasion occasion = Grade == Squid.Tiers.Grade.Lower ? Squid.Occasion.Day : Squid.Occasion.Night;
+        Squid.Occasion occasion = Grade == Squid.Tiers.Grade.Lower ? Squid.Occasion.LowerGrade : Squid.Occasion.UpperGrade;
         IEnumerable<string> activityStrs = idleJobs.Where( job => {
             return ((job.Occasion & occasion) == occasion);
         }).Select(job => job.Activity);

@@ -1,5 +1,5 @@
 using FenvaVel.Unity;
-using FenvaVel.Unity.Editor.Gizmos;
+using static FenvaVel.Unity.Editor.Gizmos;
 using FenvaVel.Unity.Math;
 using UnityEngine;
 

@@ -100,14 +100,14 @@ public class HealthManager : MonoBehaviour
     {
         m_currentHP = StartingHP;
 
-        GameGUI.SetHealth( m_currentHP );
+        GameGUI.SetHealth( m_currentHP / StartingHP );
         
 		m_deathTimer    = 0;
         m_recoveryTimer = 0;
     }
 
     public void ForceUpdateBubbles() {
-        GameGUI.SetHealth( m_currentHP );
+        GameGUI.SetHealth( m_currentHP / StartingHP );
     }
 
     void UpdateBubbles()

@@ -19,7 +19,7 @@ public class InAppPurchaseGoogle : InAppPurchaseProvider
     {
     }
 
-    public virtual bool InitOnAwake()
+    public override bool InitOnAwake()
     {
         return true;
     }
@@ -32,7 +32,7 @@ public class InAppPurchaseGoogle : InAppPurchaseProvider
         }
     }
 
-    public bool IsIniting()
+    public override bool IsIniting()
     {
         return this.googleIniting;
     }

@@ -103,7 +103,7 @@ public class InAppPurchaseProvider : MonoBehaviour
     {
     }
 
-    public bool IsIniting()
+    public virtual bool IsIniting()
     {
         return false;
     }

@@ -7,6 +7,7 @@ using FenvaVel.Storage;
 using FenvaVel.Unity;
 using Squid;
 using Squid.Loading;
+using Channel = Squid.Channel;
 
 public class LoadNewScene : MonoBehaviour
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Squid;
 using FenvaVel.Unity.Editor;
 using FenvaVel;
+using Gizmos = UnityEngine.Gizmos;
 
 /// <summary>
 /// Displays game objects when not in the game. Destorys game objects in built game.

@@ -234,7 +234,7 @@ public class ResultsScreen : MonoBehaviour {
 
             highscoreText.gameObject.SetActive(true);
 
-            if (LocalizationManager.Instance.CurrentLanguage == LocalizationManager.Languages.EN)
+            if (LocalizationManager.Instance.CurrentLanguage == LocalizationManager.AlphieSystemLanguage.English)
             {
                 bestScoreLabel.transform.localPosition = new Vector3(3.0f, bestScoreLabel.transform.localPosition.y, bestScoreLabel.transform.localPosition.z);
                 highscoreText.transform.localPosition = new Vector3(2.37f, -5.27f, 15.76f);

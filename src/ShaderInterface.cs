@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Squid.Shader;
+using static Squid.Shader;
 using FenvaVel;
 using FenvaVel.Unity.Editor;
 

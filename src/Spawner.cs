@@ -1,7 +1,7 @@
 using FenvaVel.Unity;
-using FenvaVel.Unity.Editor.Gizmos;
+using static FenvaVel.Unity.Editor.Gizmos;
 using FenvaVel.Unity.Math;
-using FenvaVel.Unity.Types;
+using static FenvaVel.Unity.Types;
 using System;
 using System.Linq;
 using System.Collections;

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using FenvaVel;
 using FenvaVel.Unity;
-using FenvaVel.Unity.FacialAnimation;
-using FenvaVel.Unity.Types;
+using static FenvaVel.Unity.FacialAnimation;
+using static FenvaVel.Unity.Types;
 using Squid.FacialAnimation;
 using Squid.Extensions;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using FenvaVel;
 using FenvaVel.Unity;
-using FenvaVel.Unity.FacialAnimation;
-using FenvaVel.Unity.Types;
+using static FenvaVel.Unity.FacialAnimation;
+using static FenvaVel.Unity.Types;
 using Squid.FacialAnimation;
 using UnityEngine;
 using Debug = FenvaVel.Debug;

@@ -3,8 +3,8 @@ using System.Linq;
 using System.Collections.Generic;
 using FenvaVel.Unity;
 using FenvaVel.Unity.Action;
-using FenvaVel.Unity.FacialAnimation;
-using FenvaVel.Unity.GameObjUtil;
+using static FenvaVel.Unity.FacialAnimation;
+using static FenvaVel.Unity.GameObjUtil;
 using FenvaVel.Unity.Math;
 using Squid;
 using Squid.Anim;
@@ -873,7 +873,7 @@ public class SquidMove : MonoBehaviour, Squid.Nis.INeedsImmobilization {
         if (squid != null && predator != null && predator.IsPredator && predator.HasGrade) {
             // Only grown predators larger than the squid are tracked. Any other predator that
             // reports in stops being the closest one.
-            if (predator.PendingGrade != null && predator.PendingGrade.Value >= Grade.Adult && predator.Size > squid.Size) {
+            if (predator.PendingGrade != null && predator.PendingGrade.Value >= Grade.Upper && predator.Size > squid.Size) {
                 float newSqDist = (transform.position - predator.transform.position).sqrMagnitude;
                 if (m_closestPredator == null) {
                     m_closestPredator = predator;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Linq;
 using FenvaVel.Unity;
-using FenvaVel.Unity.Types;
+using static FenvaVel.Unity.Types;
 using Debug = FenvaVel.Debug;
 
 /// <summary>

@@ -3,6 +3,7 @@ using Squid;
 using System.Collections.Generic;
 using UnityEngine;
 using Debug = FenvaVel.Debug;
+using Trigger = Squid.Trigger;
 
 /// <summary>
 /// This enables the named Behaviours on Target while the player is inside. On exit it disables them

@@ -4,6 +4,7 @@ using UnityEngine;
 using FenvaVel;
 using FenvaVel.Unity;
 using FenvaVel.Unity.Extensions;
+using Debug = FenvaVel.Debug;
 
 using Squid.Tutorial;
 using Squid.Extensions;

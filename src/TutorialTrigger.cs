@@ -2,6 +2,7 @@ using UnityEngine;
 
 using FenvaVel;
 using FenvaVel.Unity;
+using Debug = FenvaVel.Debug;
 using Squid.Tutorial;
 
 

@@ -1,4 +1,4 @@
-using FenvaVel.Unity.Types;
+using static FenvaVel.Unity.Types;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

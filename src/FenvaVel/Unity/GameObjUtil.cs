@@ -184,7 +184,7 @@ namespace FenvaVel.Unity
             return component;
         }
 
-        public static void SetTreeActive(GameObject root, bool active)
+        public static void SetTreeActive(this GameObject root, bool active)
         {
             // As noob Unity devs, we may be tempted to just use setActiveRecursive... don't
             //  do this: it does not appear to be reliable (in our case, preventing our menu input
@@ -361,7 +361,7 @@ namespace FenvaVel.Unity
             return IsDescendentOf(testGameObj.transform, root.transform);
         }
 
-        public static bool IsDescendentOf(Transform testTransform, Transform root)
+        public static bool IsDescendentOf(this Transform testTransform, Transform root)
         {
             bool isDesc = false;
             // A null testTransform returns false. root itself is never its own descendant.
@@ -383,7 +383,7 @@ namespace FenvaVel.Unity
         {
             "(Clone) (Instance)", "(Clone)", "(Instance)"
         };
-        public static void CleanName(GameObject go)
+        public static void CleanName(this GameObject go)
         {
             go.name = CleanName(go.name);
         }

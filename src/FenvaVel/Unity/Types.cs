@@ -307,6 +307,11 @@ namespace FenvaVel.Unity
 				return new NullableFloat(value);
 			}
 
+			public static implicit operator NullableFloat(float value)
+			{
+				return new NullableFloat(value);
+			}
+
 			public static NullableFloat operator *(NullableFloat nf, float val)
 			{
 				return new NullableFloat((nf.HasValue && nf.Value != null) ? (nf.Value * val) : (System.Nullable<float>)null);

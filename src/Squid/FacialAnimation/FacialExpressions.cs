@@ -1,7 +1,7 @@
 using System;
 using FenvaVel.Types;
-using FenvaVel.Unity.FacialAnimation;
-using FenvaVel.Unity.Types;
+using static FenvaVel.Unity.FacialAnimation;
+using static FenvaVel.Unity.Types;
 using Squid.Extensions;
 using UnityEngine;
 

@@ -245,7 +245,7 @@ namespace Squid.JekyllAndHyde
                 get
                 {
                     return Time.time > time
-                        ? TransitionOutcome.Success
+                        ? TransitionOutcome.Complete
                         : TransitionOutcome.None;
                 }
             }
@@ -296,9 +296,9 @@ namespace Squid.JekyllAndHyde
                                 Debug.Assert(request.AnimName == this.animName, () => { return "Anim request '" + request.AnimName + "' does not match expected name '" + this.animName + "'!"; });
                                 // Only a finished play counts as success; any other completion
                                 // fails the transition.
-                                outcome = (completion == Fish.PlayCompletion.Finish)
-                                    ? TransitionOutcome.Success
-                                    : TransitionOutcome.Failure;
+                                outcome = (completion == Fish.PlayCompletion.Finished)
+                                    ? TransitionOutcome.Complete
+                                    : TransitionOutcome.Aborted;
                             });
                     }
                     else if (this.animHelper != null)
@@ -311,8 +311,8 @@ namespace Squid.JekyllAndHyde
                                 // Looping is asserted against but still treated as success, so a
                                 // looping clip does not block the transition.
                                 outcome = (complete == AnimCallback.Complete.Finished || complete == AnimCallback.Complete.Looping)
-                                    ? TransitionOutcome.Success
-                                    : TransitionOutcome.Failure;
+                                    ? TransitionOutcome.Complete
+                                    : TransitionOutcome.Aborted;
                                 // The return value goes back to the anim callback.
                                 return true;
                             }))

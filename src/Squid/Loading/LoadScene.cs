@@ -75,9 +75,9 @@ namespace Squid.Loading
 
             public override Occasion When
             {
-                // A completed level returns with Occasion.Complete; leaving any other way uses
+                // A completed level returns with Occasion.Over; leaving any other way uses
                 // Out.
-                get { return levelComplete ? Occasion.Complete : Occasion.Out; }
+                get { return levelComplete ? Occasion.Over : Occasion.Out; }
             }
         }
 
@@ -124,13 +124,13 @@ namespace Squid.Loading
             public override string Name
             {
                 // After the last level of world index 2, the front end is loaded with
-                // Occasion.Complete instead of a level.
+                // Occasion.Over instead of a level.
                 get { return MetaGame.InCreditsBecauseGameIsOver ? FeSceneName : CurrentLevelName; }
             }
 
             public override Occasion When
             {
-                get { return MetaGame.InCreditsBecauseGameIsOver ? Occasion.Complete : Occasion.In; }
+                get { return MetaGame.InCreditsBecauseGameIsOver ? Occasion.Over : Occasion.In; }
             }
         }
     }

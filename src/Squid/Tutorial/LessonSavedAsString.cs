@@ -3,7 +3,7 @@ using UnityEngine;
 
 using FenvaVel;
 using FenvaVel.Unity;
-using FenvaVel.Unity.Types;
+using static FenvaVel.Unity.Types;
 
 namespace Squid.Tutorial
 {

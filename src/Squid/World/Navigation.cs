@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FenvaVel.Unity.Math;
-using FenvaVel.Unity.Types;
+using static FenvaVel.Unity.Types;
 using Squid.Extensions;
 using UnityEngine;
 

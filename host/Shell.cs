@@ -1,0 +1,125 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+namespace GameHost
+{
+	/// <summary>
+	/// The start: boots the stand-in engine with the game's scenes and runs the typed commands.
+	/// </summary>
+	public static class Shell
+	{
+		/// <summary>Resets the engine, keeps PlayerPrefs in saveFolder and loads the first scene, "GUI".</summary>
+		public static void Boot(string saveFolder)
+		{
+			Directory.CreateDirectory(saveFolder);
+			Host.Reset(Path.Combine(saveFolder, "PlayerPrefs.txt"));
+			Scenes.Register();
+			Host.LoadScene("GUI");
+		}
+
+		/// <summary>Runs one command line; returns what it prints, or null for quit.</summary>
+		public static string Run(string line)
+		{
+			string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0)
+				return "";
+			string rest = line.Trim().Substring(w[0].Length).Trim();
+			switch (w[0])
+			{
+				case "frames":
+					Host.Step(w.Length > 1 ? int.Parse(w[1]) : 1);
+					return "frame " + Time.frameCount + ", time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture);
+				case "touch":
+					Input.EngineSetTouch(new Vector2(Num(w[1]), Num(w[2])));
+					return "touch " + w[1] + " " + w[2];
+				case "lift":
+					Input.EngineSetTouch(null);
+					return "lift";
+				case "key":
+					return Input.EngineKey(rest) ? "key " + rest : "no key " + rest;
+				case "click":
+					return Click(rest);
+				case "show":
+					return Show(rest);
+				case "prefs":
+					return string.Join("\n", PlayerPrefs.All.Select(kv => kv.Key + " = " + kv.Value));
+				case "scenes":
+					return string.Join("\n", Host.LoadedScenes);
+				case "quit":
+					return null;
+				default:
+					return "commands: frames N, touch X Y, lift, key NAME, click PATH, show PATH, prefs, scenes, quit";
+			}
+		}
+
+		static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+		public static string Click(string path)
+		{
+			GameObject go = Host.Find(path);
+			UIButton button = go == null ? null : go.GetComponent<UIButton>();
+			if (button == null)
+				return "no button at " + path;
+			var ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+			button.OnInput(ref ptr);
+			return "clicked " + path;
+		}
+
+		public static string Show(string path)
+		{
+			GameObject go = Host.Find(path);
+			if (go == null)
+				return "nothing at " + path;
+			var sb = new StringBuilder();
+			sb.Append(go.name).Append(go.activeInHierarchy ? " active" : " inactive").Append(" at ").Append(go.transform.position).AppendLine();
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				sb.Append("  ").Append(c.GetType().Name);
+				if (c is Behaviour b && !b.enabled)
+					sb.Append(" (disabled)");
+				sb.AppendLine();
+				if (c is IEnumerable items && !(c is Transform))
+					foreach (object item in items)
+						sb.Append("    ").Append(item).AppendLine();
+				foreach (MemberInfo m in c.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance))
+				{
+					if (m.DeclaringType.Assembly == typeof(Component).Assembly && !(c.GetType().Assembly == m.DeclaringType.Assembly && m.DeclaringType == c.GetType()))
+						continue;
+					object v;
+					try
+					{
+						if (m is FieldInfo f)
+							v = f.GetValue(c);
+						else if (m is PropertyInfo p && p.CanRead && p.GetIndexParameters().Length == 0)
+							v = p.GetValue(c);
+						else
+							continue;
+					}
+					catch (Exception)
+					{
+						continue;
+					}
+					sb.Append("    ").Append(m.Name).Append(" = ").Append(Format(v)).AppendLine();
+				}
+			}
+			return sb.ToString().TrimEnd();
+		}
+
+		static string Format(object v)
+		{
+			if (v is string s)
+				return "\"" + s + "\"";
+			if (v is UnityEngine.Object o)
+				return o ? o.name : "null";
+			if (v is IEnumerable e && !(v is string))
+				return "[" + string.Join(", ", e.Cast<object>().Take(12).Select(Format)) + "]";
+			return v == null ? "null" : Convert.ToString(v, CultureInfo.InvariantCulture);
+		}
+	}
+}

@@ -1,0 +1,58 @@
+// Stand-in for the Unity engine: Vector2.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Vector2
+	{
+		public float x;
+		public float y;
+
+		public Vector2(float x, float y)
+		{
+			this.x = x;
+			this.y = y;
+		}
+
+		public static Vector2 zero
+		{
+			get { return new Vector2(0f, 0f); }
+		}
+
+		public float magnitude
+		{
+			get { return MathF.Sqrt(x * x + y * y); }
+		}
+
+		/// <summary>Drops z.</summary>
+		public static implicit operator Vector2(Vector3 v)
+		{
+			return new Vector2(v.x, v.y);
+		}
+
+		/// <summary>z becomes 0.</summary>
+		public static implicit operator Vector3(Vector2 v)
+		{
+			return new Vector3(v.x, v.y, 0f);
+		}
+
+		public override bool Equals(object other)
+		{
+			if (!(other is Vector2))
+				return false;
+			Vector2 v = (Vector2)other;
+			return x.Equals(v.x) && y.Equals(v.y);
+		}
+
+		public override int GetHashCode()
+		{
+			return HashCode.Combine(x, y);
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
+		}
+	}
+}
