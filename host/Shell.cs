@@ -84,9 +84,12 @@ namespace GameHost
 				if (c is Behaviour b && !b.enabled)
 					sb.Append(" (disabled)");
 				sb.AppendLine();
-				if (c is IEnumerable items && !(c is Transform))
+				if (c is Transform)
+					continue;
+				if (c is IEnumerable items)
 					foreach (object item in items)
-						sb.Append("    ").Append(item).AppendLine();
+						if (!(item.GetType().GetProperty("enabled")?.GetValue(item) is false))
+							sb.Append("    ").Append(item).AppendLine();
 				foreach (MemberInfo m in c.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance))
 				{
 					if (m.DeclaringType.Assembly == typeof(Component).Assembly && !(c.GetType().Assembly == m.DeclaringType.Assembly && m.DeclaringType == c.GetType()))

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 /// <summary>
 /// Base of every test: a fresh engine, PlayerPrefs in a temporary folder and the game's static state as
@@ -29,7 +30,7 @@ public abstract class GameTest : IDisposable
 
 	static IEnumerable<FieldInfo> GameStatics()
 	{
-		return typeof(GalleryTracker).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+		return new[] { typeof(MetaGame).Assembly, typeof(UIButton).Assembly }.SelectMany(a => a.GetTypes()).Where(t => !t.IsGenericTypeDefinition)
 			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			.Where(f => !f.IsLiteral && !f.IsInitOnly);
 	}
@@ -52,6 +53,27 @@ public abstract class GameTest : IDisposable
 		else
 			foreach (var (field, value) in statics)
 				field.SetValue(null, Copy(value));
+	}
+
+	/// <summary>Starts the game as the host does, at "GUI", keeping PlayerPrefs in this test's folder.</summary>
+	protected void Boot()
+	{
+		GameHost.Shell.Boot(saveFolder);
+	}
+
+	/// <summary>Advances the frames of about that many seconds.</summary>
+	protected static void Seconds(float seconds)
+	{
+		Host.Step((int)System.Math.Ceiling(seconds / Host.FrameTime));
+	}
+
+	/// <summary>From the title, taps the level's tile and waits until the level runs (world from 1).</summary>
+	protected void StartLevel(int world, int level)
+	{
+		Boot();
+		Run("frames 10", "click Panel Title/Play Button", "frames 2", "click Level " + world + "-" + level + "/Shell");
+		Seconds(4f);
+		Assert.Contains(string.Format("w{0}_lvl_{1:00}", world - 1, level), Host.LoadedScenes);
 	}
 
 	/// <summary>Runs host commands, as typed on the host's standard input.</summary>

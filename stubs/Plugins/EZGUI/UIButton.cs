@@ -1,6 +1,6 @@
 // Stand-in for EZ GUI's UIButton: a button that, when tapped while enabled and not disabled, plays its click
 // sound and calls methodToInvoke on scriptWithMethodToInvoke. A tap reaches it through OnInput (the host's
-// "click" command sends one).
+// "click" command sends one), or from UIManager when a finger taps its collider.
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
@@ -40,6 +40,16 @@ public class UIButton : AutoSpriteControlBase
 	public CONTROL_STATE controlState
 	{
 		get { return m_controlState; }
+	}
+
+	private void OnEnable()
+	{
+		UIManager.Register(this);
+	}
+
+	private void Update()
+	{
+		UIManager.Dispatch();
 	}
 
 	public void SetColor(Color color)

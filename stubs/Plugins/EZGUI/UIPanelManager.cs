@@ -6,7 +6,19 @@ using UnityEngine;
 
 public class UIPanelManager : MonoBehaviour
 {
+	/// <summary>
+	/// The panel shown at start, unless another was brought in before; the others are taken out when the
+	/// manager starts.
+	/// </summary>
+	public UIPanel initialPanel;
+
 	private UIPanel m_current;
+
+	private void Start()
+	{
+		if (initialPanel != null && m_current == null)
+			BringInImmediate(initialPanel);
+	}
 
 	/// <summary>
 	/// The panel brought in last while it is still shown, else the first shown panel beneath the manager.

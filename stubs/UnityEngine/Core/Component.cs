@@ -8,6 +8,9 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
 
+		internal override string GetName() { return gameObject != null ? gameObject.name : base.GetName(); }
+		internal override void SetName(string value) { if (gameObject != null) gameObject.name = value; else base.SetName(value); }
+
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
 		public bool CompareTag(string tag) { return gameObject.CompareTag(tag); }

@@ -125,7 +125,6 @@ namespace UnityEngine
 						AddComponent(go, t);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = go;
-			c.name = go.name;
 			go.components.Add(c);
 			c.EngineAwake();
 			if (c is MonoBehaviour)
@@ -149,7 +148,7 @@ namespace UnityEngine
 		/// <summary>Awake (once) and OnEnable for a component on an active object.</summary>
 		static void Activate(Component c)
 		{
-			if (c.destroyed || !(c is MonoBehaviour mb))
+			if (c.destroyed || c.gameObject.isAsset || !(c is MonoBehaviour mb))
 				return;
 			LifeState s = Life(c);
 			if (!s.awoken)
@@ -383,7 +382,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in LiveScripts())
 			{
 				LifeState s = Life(mb);
-				if (!s.started && mb.enabled && mb.gameObject.activeInHierarchy && !mb.destroyed)
+				if (!s.started && mb.enabled && mb.gameObject.activeInHierarchy && !mb.destroyed && !DestroyPending(mb))
 				{
 					s.started = true;
 					Call(mb, "Start");
@@ -418,6 +417,12 @@ namespace UnityEngine
 		// ---- destruction
 
 		internal static void ScheduleDestroy(Object obj, float t) { destroys.Add((obj, Time.time + t)); }
+
+		/// <summary>A script destroyed this frame, itself or its object, never starts.</summary>
+		static bool DestroyPending(Component c)
+		{
+			return destroys.Any(d => d.time <= Time.time && (d.obj == c || d.obj == c.gameObject));
+		}
 
 		static void RunDestroys()
 		{
@@ -528,7 +533,6 @@ namespace UnityEngine
 					continue;
 				var cc = (Component)Activator.CreateInstance(c.GetType(), true);
 				cc.gameObject = copy;
-				cc.name = copy.name;
 				copy.components.Add(cc);
 				map[c] = cc;
 				cc.EngineAwake();

@@ -79,9 +79,10 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// <summary>Finds a scene object by name or by path from its root, active or not.</summary>
+		/// <summary>Finds a scene object, active or not, by name or by the end of its path ("/" first: the whole path).</summary>
 		public static GameObject Find(string path)
 		{
+			bool rooted = path.StartsWith("/");
 			string[] parts = path.Trim('/').Split('/');
 			foreach (GameObject go in GameObject.All.Where(g => g.name == parts[parts.Length - 1]))
 			{
@@ -92,7 +93,7 @@ namespace UnityEngine
 					t = t.parent;
 					i--;
 				}
-				if (i == 0 && (parts.Length == 1 || t.parent == null))
+				if (i == 0 && (!rooted || t.parent == null))
 					return go;
 			}
 			return null;

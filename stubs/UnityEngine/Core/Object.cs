@@ -14,7 +14,12 @@ namespace UnityEngine
 		readonly int id = nextId++;
 		internal bool destroyed;
 
-		public string name { get; set; }
+		string nameValue;
+
+		public string name { get { return GetName(); } set { SetName(value); } }
+
+		internal virtual string GetName() { return nameValue; }
+		internal virtual void SetName(string value) { nameValue = value; }
 
 		public int GetInstanceID() { return id; }
 

@@ -13,14 +13,15 @@ namespace UnityEngine
 		public static int frameCount { get; private set; }
 		static float levelLoadTime;
 
+		/// <summary>Time is that of the frame's start: the first frame runs at 0, each later one a frame on.</summary>
 		internal static void BeginFrame(float dt)
 		{
+			time += frameCount > 0 ? deltaTime : 0f;
+			realtimeSinceStartup += frameCount > 0 ? unscaledDeltaTime : 0f;
 			frameCount++;
 			unscaledDeltaTime = dt;
 			deltaTime = dt * timeScale;
 			fixedDeltaTime = deltaTime;
-			time += deltaTime;
-			realtimeSinceStartup += dt;
 		}
 
 		internal static void LevelLoaded() { levelLoadTime = time; }

@@ -68,6 +68,12 @@ namespace UnityEngine
 		}
 
 		public string name { get; set; }
+
+		public override string ToString()
+		{
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} (layer {1}, weight {2:0.00}, time {3:0.00})", name, layer, weight, time);
+		}
+
 		public AnimationClip clip { get; private set; }
 		public bool enabled { get; set; }
 		public float time { get; set; }
