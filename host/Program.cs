@@ -26,6 +26,7 @@ namespace GameHost
 				if (output.Length > 0)
 					Console.WriteLine(output);
 			}
+			UnityEngine.PlayerPrefs.Save();
 		}
 	}
 }

@@ -412,6 +412,7 @@ namespace UnityEngine
 			RunCoroutines(true);
 			RunDestroys();
 			Input.EngineEndFrame();
+			PlayerPrefs.Flush();
 		}
 
 		// ---- destruction

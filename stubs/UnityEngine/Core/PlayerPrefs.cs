@@ -10,10 +10,12 @@ namespace UnityEngine
 	{
 		static readonly SortedDictionary<string, object> values = new SortedDictionary<string, object>();
 		static string file;
+		static bool dirty;
 
 		/// <summary>Host side: where the prefs live; loads what the file holds.</summary>
 		internal static void Open(string path)
 		{
+			Flush();
 			values.Clear();
 			file = path;
 			if (file == null || !File.Exists(file))
@@ -47,8 +49,16 @@ namespace UnityEngine
 			return sb.ToString();
 		}
 
+		/// <summary>Engine side: writes what changed, at the end of each frame and before another file opens.</summary>
+		internal static void Flush()
+		{
+			if (dirty)
+				Save();
+		}
+
 		public static void Save()
 		{
+			dirty = false;
 			if (file == null)
 				return;
 			File.WriteAllLines(file, values.Select(kv => (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t" + Escape(kv.Key) + "\t"
@@ -58,7 +68,7 @@ namespace UnityEngine
 		static void Set(string key, object value)
 		{
 			values[key] = value;
-			Save();
+			dirty = true;
 		}
 
 		public static void SetInt(string key, int value) { Set(key, value); }
@@ -77,13 +87,13 @@ namespace UnityEngine
 		public static void DeleteKey(string key)
 		{
 			values.Remove(key);
-			Save();
+			dirty = true;
 		}
 
 		public static void DeleteAll()
 		{
 			values.Clear();
-			Save();
+			dirty = true;
 		}
 
 		/// <summary>Host side: every key and value, for the host's `prefs` command.</summary>

@@ -1,0 +1,10 @@
+namespace GameHost
+{
+	/// <summary>Level contents: see Level.</summary>
+	public static class Currents
+	{
+		public static void Place(int world, int level)
+		{
+		}
+	}
+}
