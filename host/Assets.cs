@@ -66,6 +66,8 @@ namespace GameHost
 			Host.RegisterResource("ScreenFX/FadeToBlack", fade);
 
 			Host.RegisterResource("Loading/Swim", new Texture2D(256, 256) { name = "Swim" });
+			foreach (string image in Enum.GetValues(typeof(Squid.Tutorial.Lesson)).Cast<Squid.Tutorial.Lesson>().Select(Squid.Extensions.LessonExtensions.DisplayImage).Distinct())
+				Host.RegisterResource("Tutorial/" + image, new Texture2D(256, 256) { name = image });
 			Host.RegisterResource("volcano", Clip("volcano", 4f));
 			Host.RegisterResource("GameUI/Game UI", Hud.Build());
 		}

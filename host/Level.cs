@@ -20,6 +20,7 @@ namespace GameHost
 			"idle", "idleInactive1", "idleInactive2", "idleInactive3", "swim", "swimFrantic", "hideIdle", "swimUp",
 			"swimDown", "hypnoDance", "swimInk", "grow", "hitReaction", "death", "eatL", "eatR", "dash", "ink",
 			"statsHappy", "statsSad", "fail", "intro", "outro",
+			"faceNeutral", "faceHappy", "faceSad", "faceAngry", "faceScared", "faceShocked", "faceSneaky",
 		};
 
 		/// <summary>The music the scripts ask for by type, as placeholder clips.</summary>
@@ -46,6 +47,7 @@ namespace GameHost
 			camera.tag = "MainCamera";
 			camera.Add<Camera>();
 			camera.Add<AudioListener>();
+			camera.Add<LoadMusicHandler>();
 			camera.Add<LookAtTarget>();
 
 			Obj("Nis Manager").Add<NisManager>();
@@ -86,6 +88,8 @@ namespace GameHost
 				w.FishFractionForStar2 = 0.6f;
 				w.FishFractionForStar3 = 0.9f;
 				w.TargetFishCombo = 5;
+				w.ScoreForStarTwo = 1000;
+				w.ScoreForStarThree = 5000;
 				w.forceUnlockDash = w.forceUnlockInk = w.forceUnlockHypno = false;
 			});
 			ScorePopups();
@@ -105,7 +109,67 @@ namespace GameHost
 				Food("Food " + (i + 1), 4f + 2f * i, 0f);
 			Trigger<Checkpoint>("Checkpoint", 30f, 0f, 2f);
 			Trigger<EndOfLevel>("End Of Level", EndX, 0f, 3f);
+			if (world == LastWorld && level == LastLevel)
+				Outro();
 			Place(world, level);
+		}
+
+		/// <summary>The scene of the last level, 3-7, whose end plays the outro.</summary>
+		public const int LastWorld = 3, LastLevel = 7;
+
+		/// <summary>
+		/// The last level's ending, beyond the end of the level: its characters (the shark hidden until it plays),
+		/// eight cameras, ink bursts, the hero's scale and colour tweens, the fade to black, its music and the level
+		/// light it turns off while it plays.
+		/// </summary>
+		static void Outro()
+		{
+			Light light = Obj("Level Light").Add<Light>();
+			GameObject outro = Obj("Outro", null, 200f, 0f, 0f);
+			GameObject objects = Obj("Outro Objects", outro);
+			var cameras = new Camera[8];
+			for (int i = 0; i < cameras.Length; i++)
+				cameras[i] = Obj("Outro Camera " + (i + 1), objects, 0f, 0f, -20f).Add<Camera>(c => c.enabled = false);
+			GameObject hero = Obj("Hero", outro);
+			MeshRenderer heroModel = Sprite("Model", hero);
+			heroModel.sharedMaterial.color = Color.white;
+			GameObject shark = Obj("Shark", objects);
+			shark.SetActive(false);
+			GameObject fade = Sprite("Fade To Black", outro, 0f, 0f, -19f).gameObject;
+			outro.Add<OutroMovie>(o =>
+			{
+				o.outroObjects = objects;
+				o.cam1 = cameras[0];
+				o.cam2 = cameras[1];
+				o.cam3 = cameras[2];
+				o.cam4 = cameras[3];
+				o.cam5 = cameras[4];
+				o.cam6 = cameras[5];
+				o.cam7 = cameras[6];
+				o.cam8 = cameras[7];
+				o.animAlphie = Animations(hero, "hero", "outro");
+				o.animAngler = Animations(Obj("Angler", objects), "angler", "outro");
+				o.animGoblin = Animations(Obj("Goblin", objects), "goblin", "outro");
+				o.animMilfie = Animations(Obj("Milfie", objects), "milfie", "outro");
+				o.animShark = Animations(shark, "shark", "outro");
+				o.alphieScaleTransform = hero.transform;
+				o.inkParticles = new[] { Obj("Ink Burst 1", objects).Add<ParticleSystem>() };
+				o.inkParticles2 = new[] { Obj("Ink Burst 2", objects).Add<ParticleSystem>() };
+				o.alphieTweenScale = hero.Add<TweenScale>(t => t.enabled = false);
+				o.alphieTweenColor = heroModel.gameObject.Add<TweenColor>(t => t.enabled = false);
+				o.outroMusicSource = outro.Add<AudioSource>(a =>
+				{
+					a.clip = Clip("Outro", 30f);
+					a.playOnAwake = false;
+				});
+				o.lightsTurnOffForOutro = new[] { light };
+				o.fadeToBlackTween = fade.Add<TweenColor>(t =>
+				{
+					t.from = Color.clear;
+					t.to = Color.black;
+					t.enabled = false;
+				});
+			});
 		}
 
 		static void Squid()

@@ -20,7 +20,16 @@ namespace GameHost
 			string line;
 			while ((line = Console.ReadLine()) != null)
 			{
-				string output = Shell.Run(line);
+				string output;
+				try
+				{
+					output = Shell.Run(line);
+				}
+				catch (Exception e)
+				{
+					// As the engine does, a script's exception is logged and the game goes on.
+					output = "Error: " + e;
+				}
 				if (output == null)
 					break;
 				if (output.Length > 0)

@@ -81,11 +81,14 @@ namespace GameHost
 			foreach (Component c in go.GetComponents<Component>())
 			{
 				sb.Append("  ").Append(c.GetType().Name);
-				if (c is Behaviour b && !b.enabled)
+				if (c is Behaviour b && !b.enabled || c is Renderer r && !r.enabled)
 					sb.Append(" (disabled)");
 				sb.AppendLine();
-				if (c is Transform)
+				if (c is Transform tr)
+				{
+					sb.Append("    localScale = ").Append(tr.localScale).AppendLine();
 					continue;
+				}
 				if (c is IEnumerable items)
 					foreach (object item in items)
 						if (!(item.GetType().GetProperty("enabled")?.GetValue(item) is false))

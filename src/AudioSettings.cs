@@ -126,7 +126,7 @@ public class AudioSettings : MonoBehaviour {
 			else
 			{
 				setSfxFlag = false;
-				userSettings.Set( "Audio", "Sfx Volume", PlayerPrefs.GetFloat("sfxSlider") );
+				userSettings.Set( "Audio", "Sfx Volume", PlayerPrefs.GetFloat("sfxSlider", 1f) );
 				
 			}
 				
@@ -140,7 +140,7 @@ public class AudioSettings : MonoBehaviour {
 			else
 			{
 				setmusicFlag = false;
-				userSettings.Set( "Audio", "Music Volume", PlayerPrefs.GetFloat("musicSlider") );	
+				userSettings.Set( "Audio", "Music Volume", PlayerPrefs.GetFloat("musicSlider", 1f) );	
 			}
 			PlayerPrefs.SetFloat("musicSlider",musicSlider.Value);
 		} else {

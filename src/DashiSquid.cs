@@ -547,7 +547,7 @@ public class DashiSquid : MonoBehaviour, INeedsImmobilization
 			if (turn != 0)
 			{
 				float maxTurn = degreesPerSecond * deltaTime;
-				transform.rotation = Quaternion.Euler(0, 0, facingAngle + Mathf.Clamp(turn, -maxTurn, maxTurn));
+				transform.rotation = Quaternion.Euler(0, 0, Mathf.Abs(turn) <= maxTurn ? targetAngle.Value : facingAngle + Mathf.Clamp(turn, -maxTurn, maxTurn));
 			}
 		}
 	}

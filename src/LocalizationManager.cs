@@ -58,6 +58,9 @@ public class LocalizationManager : MonoBehaviour
 		Instance = this;
 		DontDestroyOnLoad(gameObject);
 
+		// EZ GUI labels show the string of their LocalizationID from this table.
+		SpriteText.Localize = GetString;
+
 		// Starts in the saved language; LanguageButton sets it again when the title starts.
 		CurrentLanguage = LanguageButton.GetLanguage();
 	}

@@ -22,7 +22,8 @@ public class MusicMan : MonoBehaviour
 	public MusicData[] Music = new MusicData[0];
 
 	/// <summary>
-	/// Type played looping at the lowest priority when the scene starts; empty plays nothing.
+	/// Type played looping at the lowest priority when the scene starts; empty plays nothing. A level
+	/// whose main music PlayMusicAfterNIS starts (after its intro NIS ends) leaves it empty.
 	/// </summary>
 	public string StartMusic = string.Empty;
 

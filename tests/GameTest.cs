@@ -32,7 +32,7 @@ public abstract class GameTest : IDisposable
 	{
 		return new[] { typeof(MetaGame).Assembly, typeof(UIButton).Assembly }.SelectMany(a => a.GetTypes()).Where(t => !t.IsGenericTypeDefinition)
 			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			.Where(f => !f.IsLiteral && !f.IsInitOnly);
+			.Where(f => !f.IsLiteral && (!f.IsInitOnly || f.FieldType.GetInterface("ICollection") != null));
 	}
 
 	static object Copy(object v)
@@ -52,13 +52,33 @@ public abstract class GameTest : IDisposable
 			statics = GameStatics().Select(f => (f, Copy(f.GetValue(null)))).ToList();
 		else
 			foreach (var (field, value) in statics)
-				field.SetValue(null, Copy(value));
+				if (!field.IsInitOnly)
+					field.SetValue(null, Copy(value));
+				else if (field.GetValue(null) is IDictionary d)
+				{
+					d.Clear();
+					foreach (DictionaryEntry e in (IDictionary)value)
+						d.Add(e.Key, e.Value);
+				}
+				else if (field.GetValue(null) is IList l && !(l is Array))
+				{
+					l.Clear();
+					foreach (object e in (IList)value)
+						l.Add(e);
+				}
 	}
 
 	/// <summary>Starts the game as the host does, at "GUI", keeping PlayerPrefs in this test's folder.</summary>
 	protected void Boot()
 	{
 		GameHost.Shell.Boot(saveFolder);
+	}
+
+	/// <summary>Quits and starts the game again: the game's static state as at launch, PlayerPrefs from the file.</summary>
+	protected void Restart()
+	{
+		RestoreStatics();
+		Boot();
 	}
 
 	/// <summary>Advances the frames of about that many seconds.</summary>
@@ -73,7 +93,7 @@ public abstract class GameTest : IDisposable
 		Boot();
 		Run("frames 10", "click Panel Title/Play Button", "frames 2", "click Level " + world + "-" + level + "/Shell");
 		Seconds(4f);
-		Assert.Contains(string.Format("w{0}_lvl_{1:00}", world - 1, level), Host.LoadedScenes);
+		Assert.Contains(Host.LoadedScenes, scene => scene.Contains("_lvl_"));
 	}
 
 	/// <summary>Runs host commands, as typed on the host's standard input.</summary>

@@ -29,7 +29,7 @@ public class StartTests : GameTest
 		Seconds(10f);
 		Assert.True(Host.Find("Game UI(Clone)/Results").activeInHierarchy);
 
-		Boot();
+		Restart();
 		Run("frames 10", "click Panel Title/Play Button", "frames 2");
 		Assert.True(Host.Find("Level 1-2/Shell").GetComponent<UIButton>().enabled);
 		Assert.False(Host.Find("Level 1-3/Shell").GetComponent<UIButton>().enabled);

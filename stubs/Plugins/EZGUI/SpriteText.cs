@@ -1,5 +1,6 @@
 // Stand-in for EZ GUI's SpriteText: a text label. It keeps its text, localization key, colour, character size
 // and anchor; nothing is drawn. Its font is taken as monospaced, each character as wide as the character size.
+// A label given a localization key shows the string for it from the game's table (see Localize).
 using UnityEngine;
 
 [RequireComponent(typeof(MeshRenderer))]
@@ -21,11 +22,11 @@ public class SpriteText : MonoBehaviour
 		Lower_Right
 	}
 
-	private string m_text = string.Empty;
-	private string m_localizationID = string.Empty;
-	private Color m_color = Color.white;
-	private float m_characterSize = 1f;
-	private Anchor_Pos m_anchor = Anchor_Pos.Upper_Left;
+	[SerializeField] private string m_text = string.Empty;
+	[SerializeField] private string m_localizationID = string.Empty;
+	[SerializeField] private Color m_color = Color.white;
+	[SerializeField] private float m_characterSize = 1f;
+	[SerializeField] private Anchor_Pos m_anchor = Anchor_Pos.Upper_Left;
 
 	public string Text
 	{
@@ -34,12 +35,23 @@ public class SpriteText : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The key of the label's text in the game's string table; the label only keeps it.
+	/// Looks up a key in the game's string table; set by the game when it loads its strings. Until then a
+	/// label only keeps its key.
+	/// </summary>
+	public static System.Func<string, string> Localize;
+
+	/// <summary>
+	/// The key of the label's text in the game's string table: setting it shows that key's string.
 	/// </summary>
 	public string LocalizationID
 	{
 		get { return m_localizationID; }
-		set { m_localizationID = value; }
+		set
+		{
+			m_localizationID = value;
+			if (Localize != null && !string.IsNullOrEmpty(value))
+				m_text = Localize(value);
+		}
 	}
 
 	public Color Color

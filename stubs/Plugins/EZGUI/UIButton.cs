@@ -19,9 +19,9 @@ public class UIButton : AutoSpriteControlBase
 	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
 	public AudioSource soundOnClick;
 
-	private string m_text = string.Empty;
-	private Color m_color = Color.white;
-	private CONTROL_STATE m_controlState = CONTROL_STATE.NORMAL;
+	[SerializeField] private string m_text = string.Empty;
+	[SerializeField] private Color m_color = Color.white;
+	[SerializeField] private CONTROL_STATE m_controlState = CONTROL_STATE.NORMAL;
 
 	/// <summary>
 	/// The button's label.

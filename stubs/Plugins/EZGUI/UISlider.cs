@@ -4,6 +4,8 @@ using UnityEngine;
 
 public class UISlider : AutoSpriteControlBase
 {
+	// Kept in the scene or prefab, so a copy made by Instantiate starts at the same value.
+	[SerializeField]
 	private float m_value;
 
 	/// <summary>

@@ -152,13 +152,11 @@ namespace UnityEngine
 			return SlerpUnclamped(from, to, MathF.Min(1f, maxDegreesDelta / angle));
 		}
 
-		/// <summary>The angle in degrees of the turn between two rotations, 0 to 180.</summary>
+		/// <summary>The angle in degrees of the turn between two rotations, 0 to 180; a zero quaternion (a field
+		/// never set) counts as identity, as in Slerp.</summary>
 		public static float Angle(Quaternion a, Quaternion b)
 		{
-			float norms = MathF.Sqrt(Dot(a, a) * Dot(b, b));
-			if (norms < 1e-12f)
-				return 0f;
-			float dot = MathF.Min(MathF.Abs(Dot(a, b) / norms), 1f);
+			float dot = MathF.Min(MathF.Abs(Dot(Normalize(a), Normalize(b))), 1f);
 			return dot > 1f - 1e-6f ? 0f : MathF.Acos(dot) * 2f * Mathf.Rad2Deg;
 		}
 

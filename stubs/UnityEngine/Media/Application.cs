@@ -76,11 +76,8 @@ namespace UnityEngine
 		/// <summary>The device's language; the host may set it (English by default).</summary>
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
-		/// <summary>The stand-in has no network.</summary>
-		public static NetworkReachability internetReachability
-		{
-			get { return NetworkReachability.NotReachable; }
-		}
+		/// <summary>The stand-in has no network unless the host (or a test) says the device is online.</summary>
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
 
 		/// <summary>The game's data folder: "Data" under the current directory.</summary>
 		public static string dataPath
