@@ -293,7 +293,10 @@ public class LevelFlowTests : GameTest
 		Assert.True(popup.activeSelf);
 		Assert.True(WaitFor(() => !popup.activeSelf, 1f));
 		Assert.True(WaitFor(() => sizeLevel.Text == "2", 10f));
-		Assert.True(WaitFor(() => size.localScale.x < 0.5f, 5f));
+		Run("lift", "frames 1");
+		WorldInfo world = FunGame.worldInfo;
+		float lo = world.FishFractionForSize2 * world.TotalFood + 1, hi = world.FishFractionForSize3 * world.TotalFood + 1;
+		Assert.Equal(Mathf.Clamp01((eat.FoodLevel - lo) / (hi - lo)), size.localScale.x, 3);
 	}
 
 	[Fact]
