@@ -66,6 +66,8 @@ namespace GameHost
 			UIButton button = go == null ? null : go.GetComponent<UIButton>();
 			if (button == null)
 				return "no button at " + path;
+			if (!button.enabled || !go.activeInHierarchy || button.controlState == UIButton.CONTROL_STATE.DISABLED)
+				return "the button at " + path + " takes no taps now";
 			var ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
 			button.OnInput(ref ptr);
 			return "clicked " + path;
