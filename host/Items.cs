@@ -173,7 +173,7 @@ namespace GameHost
 				f.AvoidRadius = 0.5f;
 			});
 			food.gameObject.Add<SphereCollider>(c => c.radius = 0.3f);
-			food.gameObject.Add<FunEdible>(f => f.GalleryItem = "w1_food");
+			food.gameObject.Add<FunEdible>(f => f.GalleryItem = "w1_FodderSlow");
 			Obj("Food Spawner", encounter).Add<Spawner>(s =>
 			{
 				s.Count = 3;

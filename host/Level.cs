@@ -261,7 +261,7 @@ namespace GameHost
 			GameObject food = Obj(name, null, x, y, 0);
 			food.Add<SphereCollider>(c => c.radius = 0.3f);
 			Sprite("Model", food);
-			return food.Add<FunEdible>(f => f.GalleryItem = "w1_food");
+			return food.Add<FunEdible>(f => f.GalleryItem = "FishEggClutch");
 		}
 
 		public static T Trigger<T>(string name, float x, float y, float radius) where T : Component

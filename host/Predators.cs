@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using static GameHost.Build;
@@ -7,17 +8,27 @@ namespace GameHost
 	/// <summary>
 	/// Level contents: the hostile creatures, in a lane below the squid's straight path (y = -10 and lower),
 	/// out of their reach while the squid keeps to y = 0. An attacker sits in the lane at x = 12; a lurking
-	/// predator waits deep below it beyond the checkpoint, at x = 45.
+	/// predator waits deep below it beyond the checkpoint, at x = 45. In 1-1 (w0_lvl_01) another lurks below
+	/// where hypno is learned, and only hypno brings it out.
 	/// </summary>
 	public static class Predators
 	{
 		public static readonly Vector3 AttackerPosition = new Vector3(12f, -10f, 0f);
 		public static readonly Vector3 PredatorPosition = new Vector3(45f, -14f, 0f);
+		public static readonly Vector3 HypnoLurkerPosition = new Vector3(-12f, -22f, 0f);
 
 		public static void Place(int world, int level)
 		{
 			Attacker("Attacker", AttackerPosition);
 			Predator("Predator", PredatorPosition);
+			if (world == 0 && level == 1)
+				Predator("Hypno Lurker", HypnoLurkerPosition, lurker =>
+				{
+					FishStats stats = lurker.GetComponent<FishStats>();
+					stats.HostileLurkingStyle = FishStats.LurkingStyle.EmergeByTrigger;
+					stats.HostileDetectPreyUnlurk = false;
+					lurker.Add<HypnoUnlurk>(h => h.Radius = 16f);
+				});
 		}
 
 		/// <summary>
@@ -47,9 +58,10 @@ namespace GameHost
 		/// <summary>
 		/// A lurking predator (FishStats, hostile, bigger than the squid can grow): it rests deep (Lower grade)
 		/// until the squid comes within 8, rises as it nears (the camera leans toward it, the predator music
-		/// and the squid's warning start) and chases from 3 (ChaseMan), biting with its jaw joints.
+		/// and the squid's warning start) and chases from 3 (ChaseMan), biting with its jaw joints. lurk changes
+		/// how it lurks before it wakes.
 		/// </summary>
-		static void Predator(string name, Vector3 position)
+		static void Predator(string name, Vector3 position, Action<GameObject> lurk = null)
 		{
 			GameObject predator = Obj(name, null, position.x, position.y, position.z);
 			predator.SetActive(false);
@@ -90,6 +102,7 @@ namespace GameHost
 				f.HostileRedetectPreyRadius = 8f;
 			});
 			predator.Add<EncounterPredator>();
+			lurk?.Invoke(predator);
 			predator.SetActive(true);
 		}
 	}

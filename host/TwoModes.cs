@@ -8,17 +8,49 @@ namespace GameHost
 	/// Level contents: the two-mode creatures and the hypno responders, off the squid's straight path. A barnacle
 	/// below the path (open and edible in Jekyll, shut in Hyde): it shuts when its open time runs out and opens
 	/// again once the squid has kept away for 2 s. A prey fish above the squid's start that a hypno trance draws
-	/// in; it is not food, so the level's food total only grows by the barnacle.
+	/// in; it is not food, so the level's food total only grows by the barnacle. Down and to the left, a puffer
+	/// that puffs up (Hyde) when chased close for a second and goes back 3 s later, and a roughie that throbs
+	/// in Hyde and changes mode by itself every 3 to 4 s.
 	/// </summary>
 	public static class TwoModes
 	{
 		public const float BarnacleX = 12f, BarnacleY = -7f;
 		public const float HypnoFishX = 5f, HypnoFishY = 7f;
+		public const float PufferX = -20f, PufferY = -24f;
+		public const float RoughieX = -28f, RoughieY = -16f;
 
 		public static void Place(int world, int level)
 		{
 			Barnacle(BarnacleX, BarnacleY);
 			HypnoFish(HypnoFishX, HypnoFishY);
+			Puffer(PufferX, PufferY);
+			Roughie(RoughieX, RoughieY);
+		}
+
+		/// <summary>A slow prey fish, its normal body in Jekyll and its puffed body in Hyde.</summary>
+		static void Puffer(float x, float y)
+		{
+			GameObject puffer = Creatures.Fish("Puffer Fish", null, x, y, f => f.Speed = 2f).gameObject;
+			GameObject normal = Sprite("Normal", puffer).gameObject;
+			GameObject puffed = Sprite("Puffed", puffer).gameObject;
+			puffer.Add<JekyllAndHyde>(j =>
+			{
+				j.Jekyll = Showing(normal, "", 0f, 0f);
+				j.Hyde = Showing(puffed, "", 0f, 0f);
+			});
+			puffer.Add<HydeFromDangerFish>();
+		}
+
+		/// <summary>A deep-sea fish whose Appearance throbs in Hyde.</summary>
+		static void Roughie(float x, float y)
+		{
+			GameObject roughie = Creatures.Fish("Roughie", null, x, y).gameObject;
+			roughie.Add<JekyllAndHyde>(j =>
+			{
+				j.Jekyll = Showing(Sprite("Calm", roughie).gameObject, "", 3f, 4f);
+				j.Hyde = Showing(Sprite("Throbbing", roughie).gameObject, "", 3f, 4f);
+			});
+			roughie.Add<DeepSeaRoughie>();
 		}
 
 		/// <summary>

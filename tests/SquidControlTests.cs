@@ -51,6 +51,62 @@ public class SquidControlTests : GameTest
 		Run("touch 560 384", "frames 1", "touch 660 384", "frames 1", "touch 760 384", "frames 1", "lift", "frames 1");
 	}
 
+	/// <summary>Swims into the lesson trigger at the point, checks its lesson and closes it after a second.</summary>
+	static void TakeLesson(Vector3 trigger, string lesson)
+	{
+		Assert.True(Until(() => Host.Find("Tutorial").activeInHierarchy && Host.Find("Tutorial/TextAndImage").activeSelf, 10f, () =>
+		{
+			Vector3 toward = trigger - Squid.transform.position;
+			toward.z = 0f;
+			Run(TouchAt(Squid.transform.position + toward.normalized * 8f));
+		}));
+		Assert.Equal(lesson, Host.Find("TextAndImage/Text").GetComponent<SpriteText>().LocalizationID);
+		Run("lift");
+		Seconds(1.2f);
+		Run("click Tutorial/Button");
+		Seconds(1f);
+	}
+
+	[Fact]
+	public void SwimmingThroughTheirLessonsTeachesInkIn1_1AndDashIn1_5()
+	{
+		StartLevel(1, 1);
+		TakeLesson(GameHost.Extras.InkLessonPosition, "IGHC_W0L1_Inking");
+		DoubleTap();
+		Assert.Equal(1, InkClouds);
+
+		PlayerPrefs.SetInt("level_unlocked", 4);
+		StartLevel(1, 5);
+		DashiSquid controller = Squid.GetComponent<DashiSquid>();
+		Swipe();
+		Assert.False(controller.IsDashing);
+		Seconds(1f);
+		TakeLesson(GameHost.Extras.InkLessonPosition, "IGHC_W1L4_Dashing");
+		Swipe();
+		Assert.True(controller.IsDashing);
+	}
+
+	[Fact]
+	public void HypnoLearnedFromItsLessonBringsOutTheLurkerBelowAndLiftingEndsIt()
+	{
+		StartLevel(1, 1);
+		SquidMove move = Squid.GetComponent<SquidMove>();
+		FishStats lurker = Host.Find("Hypno Lurker").GetComponent<FishStats>();
+		Run(TouchAt(Squid.transform.position));
+		Seconds(2f);
+		Assert.NotEqual(SquidMove.Mode.HYPNO, move.SquidMode);
+		Run("lift");
+
+		TakeLesson(GameHost.Extras.HypnoLessonPosition, "IGHC_W0L1_Hypno");
+		Assert.Equal(FishStats.Mode.IDLE, lurker.FishMode);
+		Run(TouchAt(Squid.transform.position));
+		Assert.True(Until(() => lurker.FishMode == FishStats.Mode.EMERGE, 4f));
+		Assert.Equal(SquidMove.Mode.HYPNO, move.SquidMode);
+		Run("lift");
+		Assert.True(Until(() => move.SquidMode != SquidMove.Mode.HYPNO, 3f));
+		Assert.True(Until(() => lurker.FishMode == FishStats.Mode.CHASE, 2f));
+	}
+
 	[Fact]
 	public void HeldFingerTurnsAndSwimsTheSquidTowardItAndReleaseIdlesItUpright()
 	{

@@ -103,4 +103,30 @@ public class TwoModeTests : GameTest
 		Seconds(1f);
 		Assert.True(squid.transform.position.x > held.x + 1f);
 	}
+
+	[Fact]
+	public void RoughieThrobsOnlyInHydeAndAChasedPufferPuffsUpThenCalmsDown()
+	{
+		StartLevel(1, 1);
+		JekyllAndHyde roughie = Host.Find("Roughie").GetComponent<JekyllAndHyde>();
+		Material skin = Host.Find("Roughie/Model").GetComponent<Renderer>().sharedMaterial;
+		Assert.True(Until(() => roughie.Mode == Mode.Hyde, 6f));
+		Seconds(1.5f);
+		Assert.True(skin.GetVector("_ThrobVec").w > 0f);
+		Assert.True(Until(() => roughie.Mode == Mode.Jekyll, 4f));
+		Seconds(1.5f);
+		Assert.Equal(0f, skin.GetVector("_ThrobVec").w);
+
+		GameObject puffer = Host.Find("Puffer Fish");
+		JekyllAndHyde puffs = puffer.GetComponent<JekyllAndHyde>();
+		GameObject squid = GameObject.FindWithTag("Player");
+		Assert.True(Until(() => puffs.Mode == Mode.Hyde, 12f, () => TouchAt(squid.transform.position + (puffer.transform.position - squid.transform.position).normalized * 8f)));
+		Run("lift");
+		float puffed = Time.time;
+		Assert.True(Until(() => puffs.ModeEntry == null, 1f));
+		Assert.True(Host.Find("Puffer Fish/Puffed").activeSelf);
+		Assert.False(Host.Find("Puffer Fish/Normal").activeSelf);
+		Assert.True(Until(() => puffs.Mode == Mode.Jekyll, 4f));
+		Assert.InRange(Time.time - puffed, 3f, 3.7f);
+	}
 }
