@@ -65,6 +65,7 @@ namespace GameHost
 			});
 			Host.RegisterResource("ScreenFX/FadeToBlack", fade);
 
+			Host.RegisterResource("Textures/SpriteAtlases/Gallery Atlas", new Texture2D(1024, 1024) { name = "Gallery Atlas" });
 			Host.RegisterResource("Loading/Swim", new Texture2D(256, 256) { name = "Swim" });
 			foreach (string image in Enum.GetValues(typeof(Squid.Tutorial.Lesson)).Cast<Squid.Tutorial.Lesson>().Select(Squid.Extensions.LessonExtensions.DisplayImage).Distinct())
 				Host.RegisterResource("Tutorial/" + image, new Texture2D(256, 256) { name = image });

@@ -9,6 +9,7 @@ namespace GameHost
 		public static GameObject Build()
 		{
 			GameObject root = Obj("Game UI");
+			UIPanelManager panels = root.Add<UIPanelManager>();
 			GameObject flowObj = Obj("GameFlow", root);
 			GameFlow flow = flowObj.Add<GameFlow>();
 
@@ -41,11 +42,30 @@ namespace GameHost
 			Button("Pause Button", panel, flow, "Pause");
 
 			GameObject pause = Obj("Panel Pause", root);
+			UIPanel pauseUIPanel = pause.Add<UIPanel>();
 			GameObject pausePanel = Obj("Pause Panel", pause, -3f, 2.5f, 0f);
 			Obj("FX Slider", pause).Add<UISlider>(s => s.Value = 1f);
 			Obj("Music Slider", pause).Add<UISlider>(s => s.Value = 1f);
-			pausePanel.Add<PausePanel>(p => p.parentPanelObject = pause);
+			PausePanel slidingPanel = pausePanel.Add<PausePanel>(p => p.parentPanelObject = pause);
+			GameObject activator = Obj("Activate If Paused", pause);
+			activator.SetActive(false);
+			activator.Add<ActivatePanelIfTimePaused>(a =>
+			{
+				a.Manager = panels;
+				a.Panel = pauseUIPanel;
+			});
 			Button("Resume", pausePanel, flow, "Resume");
+			Button("Gallery", pausePanel, pausePanel.Add<PanelLauncher>(l =>
+			{
+				l.GameFlow = flow;
+				l.PanelManager = panels;
+				l.GoToPanel = PanelLauncher.Panel.Gallery;
+			}), "PauseAndLaunch");
+			// The panel the launcher brings in; its way back slides the pause panel in again.
+			GameObject gallery = Obj("Panel Gallery", root);
+			gallery.Add<UIPanel>();
+			Button("Back", gallery, slidingPanel, "SlideIn");
+			gallery.SetActive(false);
 			Button("Menu", pausePanel, flow, "Menu");
 			GameObject confirm = Obj("ConfirmDialogue", root);
 			confirm.Add<DialogueTracker>();

@@ -235,6 +235,7 @@ namespace GameHost
 		{
 			GameObject popups = Obj("Score Popups");
 			popups.Add<AudioSource>(a => a.playOnAwake = false);
+			popups.Add<SFXVolumeUpdater>();
 			popups.Add<ScorePopupManager>(m =>
 			{
 				m.comboPopup = Popup(popups, "Combo Popup");

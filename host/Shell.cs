@@ -45,6 +45,8 @@ namespace GameHost
 					return Input.EngineKey(rest) ? "key " + rest : "no key " + rest;
 				case "click":
 					return Click(rest);
+				case "slide":
+					return Slide(rest.Substring(0, rest.LastIndexOf(' ') + 1).Trim(), Num(w[w.Length - 1]));
 				case "show":
 					return Show(rest);
 				case "prefs":
@@ -54,7 +56,7 @@ namespace GameHost
 				case "quit":
 					return null;
 				default:
-					return "commands: frames N, touch X Y, lift, key NAME, click PATH, show PATH, prefs, scenes, quit";
+					return "commands: frames N, touch X Y, lift, key NAME, click PATH, slide PATH VALUE, show PATH, prefs, scenes, quit";
 			}
 		}
 
@@ -71,6 +73,19 @@ namespace GameHost
 			var ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
 			button.OnInput(ref ptr);
 			return "clicked " + path;
+		}
+
+		/// <summary>Moves the slider on the object at PATH to value (0 to 1), as a finger's drag would.</summary>
+		public static string Slide(string path, float value)
+		{
+			GameObject go = Host.Find(path);
+			UISlider slider = go == null ? null : go.GetComponent<UISlider>();
+			if (slider == null)
+				return "no slider at " + path;
+			if (!go.activeInHierarchy)
+				return "the slider at " + path + " takes no drags now";
+			slider.Value = value;
+			return "slid " + path + " to " + slider.Value.ToString(CultureInfo.InvariantCulture);
 		}
 
 		public static string Show(string path)
@@ -123,6 +138,8 @@ namespace GameHost
 		{
 			if (v is string s)
 				return "\"" + s + "\"";
+			if (v is Material m)
+				return m.name + " (texture " + Format(m.mainTexture) + ")";
 			if (v is UnityEngine.Object o)
 				return o ? o.name : "null";
 			if (v is IEnumerable e && !(v is string))

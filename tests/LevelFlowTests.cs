@@ -231,6 +231,15 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(x, Player.transform.position.x, 3);
 		Assert.Equal(time, Time.time, 3);
 
+		// The pause panel's gallery button brings the gallery in; back, time still stopped, the pause panel comes in.
+		Run("click Pause Panel/Gallery", "frames 1");
+		Assert.True(Host.Find("Game UI(Clone)/Panel Gallery").activeSelf);
+		Assert.False(Host.Find("Game UI(Clone)/Panel Pause").activeSelf);
+		Run("click Panel Gallery/Back");
+		Seconds(0.5f);
+		Assert.False(Host.Find("Game UI(Clone)/Panel Gallery").activeSelf);
+		Assert.True(Host.Find("Game UI(Clone)/Panel Pause").activeSelf);
+
 		Run("click Resume");
 		Seconds(0.5f);
 		Assert.Equal(1f, Time.timeScale);

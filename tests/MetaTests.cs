@@ -87,7 +87,15 @@ public class MetaTests : GameTest
 
 		Run("lift", "click Pause Button", "click Pause Panel/Menu");
 		Seconds(4f);
-		Run("click Panel LevelSelectNew/Back Button", "click Panel Title/Gallery Button", "frames 2");
+		// Anchored as at camera size 6 while the map's closer view is on.
+		Assert.Equal(4.25f, Camera.main.orthographicSize);
+		Assert.Equal("(-7.0, 5.0, 0.0)", Host.Find("Panel LevelSelectNew/Back Button").transform.position.ToString());
+		Run("click Panel LevelSelectNew/Back Button", "frames 1");
+		Assert.Equal("2", Find<SpriteText>("New Badge/Number").Text);
+		Material atlas = Find<GalleryAtlasLoader>("Panel Gallery").atlasMats[0];
+		Assert.Null(atlas.mainTexture);
+		Run("click Panel Title/Gallery Button", "frames 2");
+		Assert.NotNull(atlas.mainTexture);
 		Assert.Equal("2/43", Find<SpriteText>("Found Count").Text);
 		Assert.Equal("0/24", Find<SpriteText>("Treasure Count").Text);
 		Assert.Equal(UIButton.CONTROL_STATE.NORMAL, Find<UIButton>("Panel Gallery/w1_Patrolling").controlState);
@@ -99,6 +107,9 @@ public class MetaTests : GameTest
 		Assert.Equal(Text("Gallery_Latin_w1_Patrolling"), Find<SpriteText>("Hockey Card/FGC_LatinTitle").Text);
 		Assert.Equal(Text("Gallery_Text_w1_Patrolling"), Find<SpriteText>("Hockey Card/FGC_Text Body").Text);
 		Assert.False(Host.Find("w1_Patrolling/New").activeSelf);
+		Run("click Panel Gallery/squid", "click Panel Gallery/Back Button", "frames 1");
+		Assert.Null(atlas.mainTexture);
+		Assert.False(Host.Find("New Badge/Circle").activeSelf);
 
 		// A restart reads the gallery back from the saved progress.
 		Restart();

@@ -41,16 +41,13 @@ public class SettingsTests : GameTest
 	{
 		Boot();
 		Run("frames 10", "click Panel Title/Settings Button", "frames 2");
-		UISlider music = Host.Find("Panel Pause/Music Slider").GetComponent<UISlider>();
 		UISlider fx = Host.Find("Panel Pause/FX Slider").GetComponent<UISlider>();
 
 		// The first move of each slider loads its stored value: full volume when none is stored.
-		music.Value = 0f;
-		fx.Value = 0.5f;
+		Run("slide Panel Pause/Music Slider 0", "slide Panel Pause/FX Slider 0.5");
 		Assert.Equal(1f, AudioSettings.instance.MusicVolume);
 		Assert.Equal(1f, fx.Value);
-		music.Value = 0f;
-		fx.Value = 0.5f;
+		Run("slide Panel Pause/Music Slider 0", "slide Panel Pause/FX Slider 0.5");
 		Assert.Equal(0f, AudioSettings.instance.MusicVolume);
 		Assert.Equal(0.5f, AudioSettings.instance.SfxVolume);
 
@@ -65,17 +62,17 @@ public class SettingsTests : GameTest
 		Assert.Equal(0f, Host.Find("Panel Pause/Music Slider").GetComponent<UISlider>().Value);
 		Assert.Equal(0.5f, Host.Find("Panel Pause/FX Slider").GetComponent<UISlider>().Value);
 
-		Host.Find("Panel Pause/Music Slider").GetComponent<UISlider>().Value = 0.8f;
-		Run("frames 1");
+		AudioSource popups = Host.Find("Score Popups").GetComponent<AudioSource>();
+		Run("slide Panel Pause/Music Slider 0.8", "slide Panel Pause/FX Slider 0.6", "frames 7");
 		Assert.Equal(0.8f, levelMusic.volume);
+		Assert.Equal(0.6f, popups.volume);
 
 		// Eating five in a row plays the combo sound at the effects volume.
-		AudioSource popups = Host.Find("Score Popups").GetComponent<AudioSource>();
 		Run("touch 1000 384");
 		for (int i = 0; i < 600 && !popups.isPlaying; i++)
 			Run("frames 1");
 		Assert.Equal("Combo", popups.clip.name);
-		Assert.Equal(0.5f, popups.volume);
+		Assert.Equal(0.6f, popups.volume);
 	}
 
 	[Fact]
