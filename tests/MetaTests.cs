@@ -84,6 +84,14 @@ public class MetaTests : GameTest
 		Seconds(1.5f);
 		Assert.True(Host.Find("Gallery Popup").activeInHierarchy);
 		Assert.Equal("2/43", Find<SpriteText>("Gallery Popup/Count").Text);
+		// Further left a treasure fish counts apart, scores and is gone.
+		Run("touch 0 340");
+		Seconds(4f);
+		Assert.True(Host.Find("Treasure Popup").activeInHierarchy);
+		Assert.Equal("1/24", Find<SpriteText>("Treasure Popup/Count").Text);
+		Assert.False(Host.Find("Lanternfish").activeSelf);
+		Seconds(2f);
+		Assert.Equal(WorldInfo.TREASURE_FISH_SCORE, FunGame.worldInfo.currScore);
 
 		Run("lift", "click Pause Button", "click Pause Panel/Menu");
 		Seconds(4f);
@@ -91,13 +99,13 @@ public class MetaTests : GameTest
 		Assert.Equal(4.25f, Camera.main.orthographicSize);
 		Assert.Equal("(-7.0, 5.0, 0.0)", Host.Find("Panel LevelSelectNew/Back Button").transform.position.ToString());
 		Run("click Panel LevelSelectNew/Back Button", "frames 1");
-		Assert.Equal("2", Find<SpriteText>("New Badge/Number").Text);
+		Assert.Equal("3", Find<SpriteText>("New Badge/Number").Text);
 		Material atlas = Find<GalleryAtlasLoader>("Panel Gallery").atlasMats[0];
 		Assert.Null(atlas.mainTexture);
 		Run("click Panel Title/Gallery Button", "frames 2");
 		Assert.NotNull(atlas.mainTexture);
 		Assert.Equal("2/43", Find<SpriteText>("Found Count").Text);
-		Assert.Equal("0/24", Find<SpriteText>("Treasure Count").Text);
+		Assert.Equal("1/24", Find<SpriteText>("Treasure Count").Text);
 		Assert.Equal(UIButton.CONTROL_STATE.NORMAL, Find<UIButton>("Panel Gallery/w1_Patrolling").controlState);
 		Assert.Equal(UIButton.CONTROL_STATE.DISABLED, Find<UIButton>("Panel Gallery/w1_Hypno").controlState);
 		Assert.True(Host.Find("w1_Patrolling/New").activeSelf);
@@ -107,6 +115,9 @@ public class MetaTests : GameTest
 		Assert.Equal(Text("Gallery_Latin_w1_Patrolling"), Find<SpriteText>("Hockey Card/FGC_LatinTitle").Text);
 		Assert.Equal(Text("Gallery_Text_w1_Patrolling"), Find<SpriteText>("Hockey Card/FGC_Text Body").Text);
 		Assert.False(Host.Find("w1_Patrolling/New").activeSelf);
+		// A tap on the card leaves it standing for the next entry.
+		Run("click Panel Gallery/Hockey Card", "click Panel Gallery/lanternfish", "frames 2");
+		Assert.Equal(Text("Gallery_Title_lanternfish"), Find<SpriteText>("Hockey Card/FGC_Title").Text);
 		Run("click Panel Gallery/squid", "click Panel Gallery/Back Button", "frames 1");
 		Assert.Null(atlas.mainTexture);
 		Assert.False(Host.Find("New Badge/Circle").activeSelf);
