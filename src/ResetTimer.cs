@@ -58,8 +58,7 @@ public class ResetTimer : MonoBehaviour
 			m_fadeObject = Instantiate( Resources.Load( "ScreenFX/FadeToBlack" ), Camera.main.transform.position + new Vector3( 0, 0, 1 ), new Quaternion( 0, 0, 0, 0 ) ) as GameObject;
 		}
 		
-		// Runs on every frame after the deadline until the component is removed or reset, since
-		// m_resetTime is never cleared here.
+		// Runs once: the deadline is then cleared, so the timer waits for the next Go.
 		if ( Time.time >= m_resetTime + NIS_TIME + FADE_TIME )
 		{
 			//Reset squid back to last checkpoint
@@ -67,6 +66,7 @@ public class ResetTimer : MonoBehaviour
 			
 			Destroy( m_fadeObject );
 			m_nisManager.NisActive = false;
+			m_resetTime = -1;
 		}
 	}
 }

@@ -225,5 +225,11 @@ public class ItemTests : GameTest
 		Assert.True(Squid.transform.position.magnitude < 0.5f);
 		Assert.Null(Host.Find("FadeToBlack(Clone)"));
 		Assert.False(Host.Find("Frenzy/Encounter").activeSelf);
+
+		// The fail resets once: entered again, the encounter comes back and the squid stays in it.
+		Assert.True(SwimTo(Items.FrenzyPosition, 8f, 2f, 20f, () => Host.Find("Frenzy/Encounter").activeSelf));
+		Seconds(3f);
+		Assert.True(Host.Find("Frenzy/Encounter").activeSelf);
+		Assert.True(Squid.transform.position.y > 10f);
 	}
 }
