@@ -50,18 +50,26 @@ namespace GameHost
 			camera.Add<LoadMusicHandler>();
 			camera.Add<LookAtTarget>();
 
-			Obj("Nis Manager").Add<NisManager>();
+			NisManager nisManager = Obj("Nis Manager").Add<NisManager>();
 			GameObject guts = Obj(".Guts");
 			guts.Add<UserSettings>();
 			guts.Add<CausticValues>();
 			Obj("RenderValues").Add<RenderValues>();
+			bool musicAfterNis = world == NisMusicWorld && level == NisMusicLevel;
 			GameObject music = Obj("Music");
 			music.Add<AudioSource>(a => a.playOnAwake = false);
 			music.Add<MusicMan>(m =>
 			{
 				m.Music = MusicList("Main", "Predator", "StatsSuccess", "StatsFailure", "introToOutro", "outroThrash");
-				m.StartMusic = "Main";
+				m.StartMusic = musicAfterNis ? "" : "Main";
 			});
+			if (musicAfterNis)
+				music.Add<PlayMusicAfterNIS>(p =>
+				{
+					p.musicScript = music.GetComponent<MusicMan>();
+					p.nisManager = nisManager;
+					p.timeToWait = 2f;
+				});
 			GameObject secondary = Obj("Secondary Music");
 			secondary.Add<AudioSource>(a => a.playOnAwake = false);
 			secondary.Add<MusicMan>(m => m.Music = MusicList("Hypno"));
@@ -114,8 +122,14 @@ namespace GameHost
 			Place(world, level);
 		}
 
+		/// <summary>The scene of level 1-2, whose main music starts after its first cut-scene.</summary>
+		public const int NisMusicWorld = 1, NisMusicLevel = 1;
+
 		/// <summary>The scene of the last level, 3-7, whose end plays the outro.</summary>
 		public const int LastWorld = 3, LastLevel = 7;
+
+		/// <summary>Where the squid, on its way to the last level's end, sets off the outro's music and its thrash.</summary>
+		public const float OutroMusicX = 42f, OutroThrashX = 54f;
 
 		/// <summary>
 		/// The last level's ending, beyond the end of the level: its characters (the shark hidden until it plays),
@@ -125,6 +139,8 @@ namespace GameHost
 		static void Outro()
 		{
 			Light light = Obj("Level Light").Add<Light>();
+			Trigger<TriggerOutroMusic>("Outro Music Trigger", OutroMusicX, 0f, 2f);
+			Trigger<TriggerOutroThrash>("Outro Thrash Trigger", OutroThrashX, 0f, 2f);
 			GameObject outro = Obj("Outro", null, 200f, 0f, 0f);
 			GameObject objects = Obj("Outro Objects", outro);
 			var cameras = new Camera[8];
@@ -215,6 +231,48 @@ namespace GameHost
 			ink.Add<Ink>();
 			squid.Add<Inker>(i => i.inkType = Host.MakeAsset(ink));
 			squid.Add<SquidMove>();
+			SquidExtras(squid);
+		}
+
+		/// <summary>
+		/// The squid's glows, trails and markers: the newborn glow gone at the first growth, the growth lesson
+		/// (its trigger collider switched off, the lesson comes by the event), bubbles that always point up, a
+		/// glow sized by the camera's distance, a trail off while swimming and a timed trail.
+		/// </summary>
+		static void SquidExtras(GameObject squid)
+		{
+			squid.Add<ResetGlow>(r => r.resetColor = Color.white);
+			Sprite("Newborn Glow", squid).gameObject.Add<KillOnEvent>(k => k.KillEvent = "StartGrow");
+			GameObject lesson = Obj("Growth Lesson", squid);
+			lesson.SetActive(false);
+			lesson.Add<SphereCollider>(c =>
+			{
+				c.isTrigger = true;
+				c.enabled = false;
+			});
+			lesson.Add<TutorialEvent>(t =>
+			{
+				t.EventName = "StartGrow";
+				t.Lesson = new global::Squid.Tutorial.LessonSavedAsString(global::Squid.Tutorial.Lesson.W0L1_Growth);
+			});
+			lesson.SetActive(true);
+			Sprite("Bubbles", squid, 0f, 1f, 0f).gameObject.Add<AlwaysFaceDirection>(a => a.Direction = AlwaysFaceDirection.Dir.Up);
+			Sprite("Glow", squid).gameObject.Add<GlowResizer>();
+			GameObject swimTrail = Obj("Swim Trail", squid, -0.5f, 0f, 0f);
+			swimTrail.Add<TrailRenderer>(t => t.time = 0.5f);
+			swimTrail.Add<TrailRendererDisabler>(d => d.Disablers.Add(new TrailRendererDisabler.Disabler
+			{
+				Type = TrailRendererDisabler.DisableType.Toggle,
+				Start = "StartSwim",
+				End = "StopSwim",
+			}));
+			GameObject timedTrail = Obj("Timed Trail", squid, -0.5f, 0f, 0f);
+			timedTrail.Add<TrailRenderer>(t => t.time = 1f);
+			timedTrail.Add<TrailSequencer>(t =>
+			{
+				t.StartFrame = 15;
+				t.DurationFrames = 60;
+			});
 		}
 
 		/// <summary>A creature's material with the shader values the game's appearance scripts write.</summary>

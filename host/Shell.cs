@@ -89,6 +89,7 @@ namespace GameHost
 				if (c is Transform tr)
 				{
 					sb.Append("    localScale = ").Append(tr.localScale).AppendLine();
+					sb.Append("    eulerAngles = ").Append(tr.eulerAngles).AppendLine();
 					continue;
 				}
 				if (c is IEnumerable items)
