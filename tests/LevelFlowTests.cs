@@ -355,8 +355,15 @@ public class LevelFlowTests : GameTest
 		Light light = Host.Find("Level Light").GetComponent<Light>();
 		Assert.False(outro.outroObjects.activeSelf);
 
-		// 3.5 s after the end trigger the outro starts: its objects, first camera and music on, the level light off.
+		// On its way to the end, the squid sets off the outro's music, then its thrash.
 		Run("touch 1000 384");
+		AudioSource music = Host.Find("Music").GetComponent<AudioSource>();
+		Assert.True(WaitFor(() => music.clip.name == "introToOutro", 30f));
+		Assert.InRange(Player.transform.position.x, GameHost.Level.OutroMusicX - 3f, GameHost.Level.OutroThrashX - 3f);
+		Assert.True(WaitFor(() => music.clip.name == "outroThrash", 5f));
+		Assert.True(Player.transform.position.x > GameHost.Level.OutroThrashX - 3f);
+
+		// 3.5 s after the end trigger the outro starts: its objects, first camera and music on, the level light off.
 		Assert.True(WaitFor(() => FunGame.player.GetComponent<SquidMove>().IsLevelComplete, 30f));
 		Run("lift");
 		Assert.True(WaitFor(() => outro.outroObjects.activeSelf, 4f));

@@ -112,6 +112,30 @@ public class SettingsTests : GameTest
 	}
 
 	[Fact]
+	public void Level1To2StartsItsMainMusicTwoSecondsAfterItsFirstCutSceneEnds()
+	{
+		PlayerPrefs.SetInt("level_unlocked", 1);
+		StartLevel(1, 2);
+		AudioSource music = Host.Find("Music").GetComponent<AudioSource>();
+		NisManager nis = Host.Find("Nis Manager").GetComponent<NisManager>();
+		Assert.False(music.isPlaying);
+
+		// The grow sequence is its first cut-scene.
+		Run("touch 1000 384");
+		for (int i = 0; i < 420 && !nis.NisActive; i++)
+			Run("frames 1");
+		for (int i = 0; i < 90 && nis.NisActive; i++)
+			Run("frames 1");
+		Assert.False(nis.NisActive);
+		Assert.False(music.isPlaying);
+		float ended = Time.time;
+		for (int i = 0; i < 90 && !music.isPlaying; i++)
+			Run("frames 1");
+		Assert.InRange(Time.time - ended, 1.95f, 2.2f);
+		Assert.Equal("Main", music.clip.name);
+	}
+
+	[Fact]
 	public void MusicPlaysTheLatestOfTheHighestRequestsAndFallsBackWhereItLeftOff()
 	{
 		StartLevel(1, 1);

@@ -64,9 +64,14 @@ public class SquidControlTests : GameTest
 		Assert.True(Squid.transform.position.x > 2f);
 		Assert.True(Mathf.Abs(Squid.transform.position.y) < 0.5f);
 		Assert.True(Mathf.Abs(Mathf.DeltaAngle(Facing, -90f)) < 1f);
+		// The bubbles above it keep pointing up; its swim trail is off while it swims.
+		Assert.True(Mathf.Abs(Mathf.DeltaAngle(Host.Find("Squid/Bubbles").transform.eulerAngles.z, 0f)) < 1f);
+		TrailRenderer trail = Host.Find("Squid/Swim Trail").GetComponent<TrailRenderer>();
+		Assert.False(trail.enabled);
 
 		Run("lift");
 		Seconds(3f);
+		Assert.True(trail.enabled);
 		Assert.Equal(SquidMove.Mode.IDLE, move.SquidMode);
 		Assert.Equal(0f, move.Speed);
 		Assert.True(Mathf.Abs(Mathf.DeltaAngle(Facing, 0f)) < 1f);

@@ -87,6 +87,9 @@ public class TwoModeTests : GameTest
 		SquidEat eat = squid.GetComponent<SquidEat>();
 		NisManager nis = Host.Find("Nis Manager").GetComponent<NisManager>();
 		WorldInfo world = Host.Find("WorldInfo").GetComponent<WorldInfo>();
+		Transform glow = Host.Find("Squid/Glow").transform;
+		Assert.True(Host.Find("Squid/Newborn Glow").activeSelf);
+		Assert.Equal(30f / 7f, glow.localScale.x, 2);
 
 		Run("touch 1000 384");
 		Assert.True(Until(() => nis.NisActive, 14f));
@@ -97,7 +100,17 @@ public class TwoModeTests : GameTest
 		float grown = Time.time;
 		Vector3 held = squid.transform.position;
 
-		Assert.True(Until(() => !nis.NisActive, 3f));
+		// The camera comes closer for the grow sequence and the glow shrinks with it; the newborn glow goes and
+		// the growth lesson starts.
+		Seconds(1f);
+		Assert.Equal(-Camera.main.transform.position.z / 7f, glow.localScale.x, 1);
+		Assert.True(glow.localScale.x < 4f);
+		Assert.False(Host.Find("Squid/Newborn Glow").activeSelf);
+		TutorialManager tutorials = Host.Find("Gameplay").GetComponent<TutorialManager>();
+		Assert.Equal(Squid.Tutorial.Lesson.W0L1_Growth, tutorials.Lesson);
+		Assert.Equal(TutorialManager.LessonMode.Running, tutorials.Mode);
+
+		Assert.True(Until(() => !nis.NisActive, 2f));
 		Assert.InRange(Time.time - grown, 1.9f, 2.2f);
 		Assert.True(Vector3.Distance(held, squid.transform.position) < 0.1f);
 		Seconds(1f);
