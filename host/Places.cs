@@ -12,6 +12,7 @@ namespace GameHost
 			Items.Place(world, level);
 			Extras.Place(world, level);
 			Keys.Place(world, level);
+			Scenery.Place(world, level);
 		}
 	}
 }

@@ -293,7 +293,10 @@ public class LevelFlowTests : GameTest
 		Assert.True(popup.activeSelf);
 		Assert.True(WaitFor(() => !popup.activeSelf, 1f));
 		Assert.True(WaitFor(() => sizeLevel.Text == "2", 10f));
-		Run("lift", "frames 1");
+		Run("lift");
+		// The meter holds while the squid grows (the grow sequence), then follows size 2.
+		Assert.True(WaitFor(() => !Host.Find("Nis Manager").GetComponent<NisManager>().NisActive, 3f));
+		Run("frames 1");
 		WorldInfo world = FunGame.worldInfo;
 		float lo = world.FishFractionForSize2 * world.TotalFood + 1, hi = world.FishFractionForSize3 * world.TotalFood + 1;
 		Assert.Equal(Mathf.Clamp01((eat.FoodLevel - lo) / (hi - lo)), size.localScale.x, 3);

@@ -180,6 +180,9 @@ public class SquidControlTests : GameTest
 
 		DoubleTap();
 		Assert.True(Until(() => predator.FishMode == FishStats.Mode.INKED, 1f));
+		// Inked, it lunges at the breakable pillar on its way.
+		Vector3 lunge = predator.rigidbody.velocity, pillar = GameHost.Scenery.PillarPosition - predator.transform.position;
+		Assert.True(lunge.magnitude > 1f && Vector3.Angle(lunge, pillar) < 10f);
 		Assert.True(FunGame.chase.IsPredatorCurrentlyInked);
 		Assert.False(FunGame.chase.IsPredatorChasing);
 		Assert.True(Until(() => predator.FishMode == FishStats.Mode.STUNNED, 2f));
