@@ -303,6 +303,7 @@ public class LevelFlowTests : GameTest
 		Assert.True(WaitFor(() => !popup.activeSelf, 1f));
 		Assert.True(WaitFor(() => sizeLevel.Text == "2", 10f));
 		Run("lift");
+		// The meter holds while the squid grows (the grow sequence), then follows size 2.
 		Assert.True(WaitFor(() => !Host.Find("Nis Manager").GetComponent<NisManager>().NisActive, 3f));
 		Run("frames 1");
 		WorldInfo world = FunGame.worldInfo;
