@@ -67,10 +67,7 @@ namespace GameHost
 		/// <summary>What is set up as the level loads, in the upper right, away from the squid's way.</summary>
 		static void Decor()
 		{
-			GameObject food = Obj("Patch Food");
-			food.Add<SphereCollider>(c => c.radius = 0.3f);
-			Sprite("Model", food);
-			food.Add<FunEdible>(f => f.GalleryItem = "w1_food");
+			GameObject food = Level.Food("Patch Food", 0f, 0f).gameObject;
 			Obj("Food Patch", null, 24f, 24f).Add<FunSpawner>(f =>
 			{
 				f.SpawnedObject = Host.MakeAsset(food);
