@@ -222,6 +222,7 @@ namespace GameHost
 			squid.Add<ForceballResponder>();
 			squid.Add<HypnoOrganizer>();
 			GameObject ink = Obj("Ink");
+			ink.layer = squid.layer;
 			ink.Add<SphereCollider>(c =>
 			{
 				c.radius = 1f;

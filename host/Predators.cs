@@ -75,6 +75,7 @@ namespace GameHost
 			GameObject jaw = Obj("Jaw_joint", head, 0.5f, 0f, 0f);
 			Obj("JawTip_joint", jaw, 0.5f, 0f, 0f);
 			GameObject wall = Obj("Wall Detector", predator, 1.5f, 0f, 0f);
+			wall.layer = LayerMask.NameToLayer("Ignore Raycast");
 			wall.Add<SphereCollider>(c =>
 			{
 				c.radius = 0.5f;

@@ -239,13 +239,19 @@ public class SquidControlTests : GameTest
 		Seconds(0.6f);
 		Assert.Equal(FishStats.Mode.CHASE, predator.FishMode);
 
+		// Fleeing up and away, the squid inks the chaser behind it.
+		Run(TouchAt(Squid.transform.position + new Vector3(-8f, 3f, 0f)));
+		Seconds(0.7f);
+		Run("lift", "frames 1");
 		DoubleTap();
 		Assert.True(Until(() => predator.FishMode == FishStats.Mode.INKED, 1f));
-		// Inked, it lunges at the breakable pillar on its way.
-		Vector3 lunge = predator.rigidbody.velocity, pillar = GameHost.Scenery.PillarPosition - predator.transform.position;
-		Assert.True(lunge.magnitude > 1f && Vector3.Angle(lunge, pillar) < 10f);
+		// Inked, it lunges at the breakable pillar on its way, and smashes on through it.
+		Vector3 pillar = GameHost.Scenery.PillarPosition, lunge = predator.rigidbody.velocity;
+		Assert.True(lunge.magnitude > 1f && Vector3.Angle(lunge, pillar - predator.transform.position) < 10f);
 		Assert.True(FunGame.chase.IsPredatorCurrentlyInked);
 		Assert.False(FunGame.chase.IsPredatorChasing);
+		Assert.True(Until(() => predator.transform.position.x < pillar.x, 2f));
+		Assert.True(predator.rigidbody.velocity.magnitude > 3f);
 		Assert.True(Until(() => predator.FishMode == FishStats.Mode.STUNNED, 2f));
 		Assert.True(Squid.GetComponent<HealthManager>().IsAlive);
 	}

@@ -12,6 +12,26 @@ namespace UnityEngine
 		// Trigger pairs that overlapped at the last step, keyed by the two collider ids (lower first).
 		private static Dictionary<long, Collider[]> s_pairs = new Dictionary<long, Collider[]>();
 
+		// Layer pairs whose colliders raise no trigger messages (the project's layer collision settings).
+		private static HashSet<int> s_ignoredLayers = new HashSet<int>();
+
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			if (ignore)
+			{
+				s_ignoredLayers.Add(LayerPair(layer1, layer2));
+			}
+			else
+			{
+				s_ignoredLayers.Remove(LayerPair(layer1, layer2));
+			}
+		}
+
+		private static int LayerPair(int layer1, int layer2)
+		{
+			return System.Math.Min(layer1, layer2) * 32 + System.Math.Max(layer1, layer2);
+		}
+
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			RaycastHit hit;
@@ -132,6 +152,7 @@ namespace UnityEngine
 		internal static void EngineReset()
 		{
 			s_pairs.Clear();
+			s_ignoredLayers.Clear();
 		}
 
 		private static void StepTriggers(List<Collider> colliders)
@@ -164,6 +185,10 @@ namespace UnityEngine
 						continue;
 					}
 					if ((object)bx == (object)by)
+					{
+						continue;
+					}
+					if (s_ignoredLayers.Contains(LayerPair(x.gameObject.layer, y.gameObject.layer)))
 					{
 						continue;
 					}
