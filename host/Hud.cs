@@ -44,8 +44,8 @@ namespace GameHost
 			GameObject pause = Obj("Panel Pause", root);
 			UIPanel pauseUIPanel = pause.Add<UIPanel>();
 			GameObject pausePanel = Obj("Pause Panel", pause, -3f, 2.5f, 0f);
-			Obj("FX Slider", pause).Add<UISlider>(s => s.Value = 1f);
-			Obj("Music Slider", pause).Add<UISlider>(s => s.Value = 1f);
+			Obj("FX Slider", pause).Add<UISlider>();
+			Obj("Music Slider", pause).Add<UISlider>();
 			PausePanel slidingPanel = pausePanel.Add<PausePanel>(p => p.parentPanelObject = pause);
 			GameObject activator = Obj("Activate If Paused", pause);
 			activator.SetActive(false);

@@ -43,12 +43,10 @@ public class SettingsTests : GameTest
 		Run("frames 10", "click Panel Title/Settings Button", "frames 2");
 		UISlider fx = Host.Find("Panel Pause/FX Slider").GetComponent<UISlider>();
 
-		// The first move of each slider loads its stored value: full volume when none is stored.
-		Run("slide Panel Pause/Music Slider 0", "slide Panel Pause/FX Slider 0.5");
-		Assert.Equal(1f, AudioSettings.instance.MusicVolume);
+		// The sliders start at the stored volumes, full when none is stored.
 		Assert.Equal(1f, fx.Value);
-		Run("slide Panel Pause/Music Slider 0", "slide Panel Pause/FX Slider 0.5");
-		Assert.Equal(0f, AudioSettings.instance.MusicVolume);
+		Run("slide Panel Pause/Music Slider 0.2", "slide Panel Pause/FX Slider 0.5");
+		Assert.Equal(0.2f, AudioSettings.instance.MusicVolume);
 		Assert.Equal(0.5f, AudioSettings.instance.SfxVolume);
 
 		Restart();
@@ -57,9 +55,9 @@ public class SettingsTests : GameTest
 		AudioSource levelMusic = Host.Find("Music").GetComponent<AudioSource>();
 		Assert.Equal("Main", levelMusic.clip.name);
 		Assert.True(levelMusic.isPlaying);
-		Assert.Equal(0f, levelMusic.volume);
-		Assert.False(LoadMusic.instance.audio.isPlaying);
-		Assert.Equal(0f, Host.Find("Panel Pause/Music Slider").GetComponent<UISlider>().Value);
+		Assert.Equal(0.2f, levelMusic.volume);
+		Assert.Equal(0.2f, LoadMusic.instance.audio.volume);
+		Assert.Equal(0.2f, Host.Find("Panel Pause/Music Slider").GetComponent<UISlider>().Value);
 		Assert.Equal(0.5f, Host.Find("Panel Pause/FX Slider").GetComponent<UISlider>().Value);
 
 		AudioSource popups = Host.Find("Score Popups").GetComponent<AudioSource>();
