@@ -52,9 +52,9 @@ namespace GameHost
 
 		/// <summary>
 		/// An encounter: under its root a spawner whose trigger sphere covers the area and the Encounter
-		/// holding the fish. The spawner switches the Encounter on while the squid is inside.
+		/// holding the fish. The spawner switches the Encounter on while the squid is inside. Returns the root.
 		/// </summary>
-		static void Encounter(string name, float x, float y, float radius)
+		public static GameObject Encounter(string name, float x, float y, float radius)
 		{
 			GameObject root = Obj(name, null, x, y, 0f);
 			GameObject spawner = Obj("Encounter Spawner", root);
@@ -72,6 +72,7 @@ namespace GameHost
 			});
 			encounter.Add<Encounter>();
 			Fish("Encounter Fish", encounter, 0f, 3f);
+			return root;
 		}
 	}
 }

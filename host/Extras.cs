@@ -25,14 +25,7 @@ namespace GameHost
 		{
 			Level.Trigger<TutorialTrigger>("Tutorial Trigger", TutorialX, TutorialY, 1.5f).Lesson = new LessonSavedAsString(Lesson.W0L1_Motivation);
 
-			GameObject creature = Obj("Grouper", null, CreatureX, CreatureY, 0f);
-			Sprite("Model", creature);
-			creature.Add<SphereCollider>(c =>
-			{
-				c.radius = 1.5f;
-				c.isTrigger = true;
-			});
-			creature.Add<Meetable>(m => m.GalleryItem = Creature);
+			Meet("Grouper", new Vector3(CreatureX, CreatureY, 0f), Creature);
 			TreasureFish(TreasurePosition);
 
 			if (world == 0 && level == 1)
@@ -55,25 +48,28 @@ namespace GameHost
 			trigger.skillToUnlock = skill;
 		}
 
+		/// <summary>A creature the squid meets within 1.5 of it, recorded in the gallery as item.</summary>
+		static Meetable Meet(string name, Vector3 position, string item)
+		{
+			GameObject creature = Obj(name, null, position.x, position.y, position.z);
+			Sprite("Model", creature);
+			creature.Add<SphereCollider>(c =>
+			{
+				c.radius = 1.5f;
+				c.isTrigger = true;
+			});
+			return creature.Add<Meetable>(m => m.GalleryItem = item);
+		}
+
 		/// <summary>
 		/// A treasure for the gallery: met, it counts toward the treasures, scores and, told it was caught, is gone.
 		/// </summary>
 		static void TreasureFish(Vector3 position)
 		{
-			GameObject fish = Obj("Lanternfish", null, position.x, position.y, position.z);
-			Sprite("Model", fish);
-			fish.Add<SphereCollider>(c =>
-			{
-				c.radius = 1.5f;
-				c.isTrigger = true;
-			});
-			fish.Add<Meetable>(m =>
-			{
-				m.GalleryItem = Treasure;
-				m.IsTreasure = true;
-				m.Target = fish;
-			});
-			fish.Add<KillOnEvent>(k => k.KillEvent = "CaughtTreasureFish");
+			Meetable fish = Meet("Lanternfish", position, Treasure);
+			fish.IsTreasure = true;
+			fish.Target = fish.gameObject;
+			fish.gameObject.Add<KillOnEvent>(k => k.KillEvent = "CaughtTreasureFish");
 		}
 	}
 }

@@ -177,22 +177,7 @@ namespace GameHost
 				l.loadScreenText = text;
 			});
 
-			GameObject reef = Obj("Reef Encounter");
-			GameObject spawner = Obj("Encounter Spawner", reef);
-			spawner.Add<SphereCollider>(c =>
-			{
-				c.radius = 4f;
-				c.isTrigger = true;
-			});
-			spawner.Add<EncounterSpawner>(s => s.EncounterRootObject = reef);
-			GameObject encounter = Obj("Encounter", reef);
-			encounter.Add<SphereCollider>(c =>
-			{
-				c.radius = 3f;
-				c.isTrigger = true;
-			});
-			encounter.Add<Encounter>();
-			Creatures.Fish("Reef Fish", encounter, 0f, 2f);
+			GameObject reef = Creatures.Encounter("Reef Encounter", 0f, 0f, 4f);
 
 			GameObject parent = Obj("Next Area", null, NextAreaPosition.x, NextAreaPosition.y + 8f);
 			LoadNextArea gate = Level.Trigger<LoadNextArea>("Next Area Gate", NextAreaPosition.x, NextAreaPosition.y, 1.5f);

@@ -15,16 +15,9 @@ namespace UnityEngine
 		// Layer pairs whose colliders raise no trigger messages (the project's layer collision settings).
 		private static HashSet<int> s_ignoredLayers = new HashSet<int>();
 
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		public static void IgnoreLayerCollision(int layer1, int layer2)
 		{
-			if (ignore)
-			{
-				s_ignoredLayers.Add(LayerPair(layer1, layer2));
-			}
-			else
-			{
-				s_ignoredLayers.Remove(LayerPair(layer1, layer2));
-			}
+			s_ignoredLayers.Add(LayerPair(layer1, layer2));
 		}
 
 		private static int LayerPair(int layer1, int layer2)
