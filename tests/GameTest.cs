@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -100,5 +101,29 @@ public abstract class GameTest : IDisposable
 	protected static string Run(params string[] lines)
 	{
 		return string.Join("\n", lines.Select(GameHost.Shell.Run));
+	}
+
+	/// <summary>
+	/// Holds a finger ahead of the squid on its way to target, as a player steers (the farther ahead, the faster
+	/// it swims), until it is within reach of it (at full speed it glides on about two units), until holds, or
+	/// until the seconds are up; then lifts. Returns whether it got there or until held.
+	/// </summary>
+	protected static bool SwimTo(Vector3 target, float seconds, float within = 2f, float ahead = 20f, System.Func<bool> until = null)
+	{
+		for (float t = 0f; t < seconds; t += 0.1f)
+		{
+			Transform squid = GameObject.FindWithTag("Player").transform;
+			Vector3 way = target - squid.position;
+			if (way.magnitude < within || (until != null && until()))
+			{
+				Run("lift");
+				return true;
+			}
+			Vector3 finger = Camera.main.WorldToScreenPoint(squid.position + way.normalized * ahead);
+			Run(string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0}", finger.x, finger.y));
+			Seconds(0.1f);
+		}
+		Run("lift");
+		return false;
 	}
 }

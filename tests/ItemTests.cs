@@ -13,29 +13,6 @@ public class ItemTests : GameTest
 
 	static Material Skin { get { return Squid.GetComponent<SkinnedMeshRenderer>().sharedMaterial; } }
 
-	/// <summary>
-	/// Holds a finger ahead of the squid on its way to target, as a player steers (the farther ahead, the faster
-	/// it swims), until it is within reach of it (at full speed it glides on about two units), until holds, or
-	/// until the seconds are up; then lifts. Returns whether it got there or until held.
-	/// </summary>
-	static bool SwimTo(Vector3 target, float seconds, float within = 2f, float ahead = 20f, System.Func<bool> until = null)
-	{
-		for (float t = 0f; t < seconds; t += 0.1f)
-		{
-			Vector3 way = target - Squid.transform.position;
-			if (way.magnitude < within || (until != null && until()))
-			{
-				Run("lift");
-				return true;
-			}
-			Vector3 finger = Camera.main.WorldToScreenPoint(Squid.transform.position + way.normalized * ahead);
-			Run(string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0}", finger.x, finger.y));
-			Seconds(0.1f);
-		}
-		Run("lift");
-		return false;
-	}
-
 	[Fact]
 	public void IdleSquidInCamouflageSpotTakesItsColourCannotBeSeenNorEatAndLeavingUndoesIt()
 	{

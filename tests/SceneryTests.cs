@@ -12,27 +12,10 @@ public class SceneryTests : GameTest
 {
 	static GameObject Squid { get { return GameObject.FindWithTag("Player"); } }
 
-	/// <summary>
-	/// Holds a finger ahead of the squid on its way to target, as a player steers, until it is within reach of it or
-	/// the seconds are up or until holds; then lifts. Returns whether it got there or until held.
-	/// </summary>
+	/// <summary>GameTest.SwimTo with the finger 10 units ahead of the squid.</summary>
 	static bool SwimTo(Vector3 target, float seconds, float within = 1.5f, System.Func<bool> until = null)
 	{
-		for (float t = 0f; t < seconds; t += 0.1f)
-		{
-			Vector3 way = target - Squid.transform.position;
-			way.z = 0f;
-			if (way.magnitude < within || (until != null && until()))
-			{
-				Run("lift");
-				return true;
-			}
-			Vector3 finger = Camera.main.WorldToScreenPoint(Squid.transform.position + way.normalized * 10f);
-			Run(string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0}", finger.x, finger.y));
-			Seconds(0.1f);
-		}
-		Run("lift");
-		return false;
+		return SwimTo(target, seconds, within, 10f, until);
 	}
 
 	[Fact]
