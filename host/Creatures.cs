@@ -7,7 +7,8 @@ namespace GameHost
 	/// <summary>
 	/// The level's creatures off the squid's straight path: a prey fish near the start, a fish bigger than the
 	/// newborn squid (it sits a grade deeper), a hiding fish with its hide node, a Spawner with its fish and,
-	/// behind the start, an encounter that switches on while the squid is inside it.
+	/// behind the start, an encounter that switches on while the squid is inside it. In 1-1 (w0_lvl_01) a jellyfish
+	/// drifts far behind the start, above the path.
 	/// </summary>
 	public static class Creatures
 	{
@@ -31,6 +32,25 @@ namespace GameHost
 			});
 
 			Encounter("Encounter Behind", -14f, 0f, 6f);
+			if (world == 0 && level == 1)
+				Jellyfish("Jellyfish", JellyfishPosition);
+		}
+
+		public static readonly Vector3 JellyfishPosition = new Vector3(-36f, 4f, 0f);
+
+		/// <summary>A creature that drifts, pushed now and then in a new direction, back toward its home once 2 units off.</summary>
+		static void Jellyfish(string name, Vector3 position)
+		{
+			GameObject jelly = Obj(name, null, position.x, position.y, position.z);
+			Sprite("Model", jelly);
+			jelly.Add<Rigidbody>(r => r.drag = 1f);
+			jelly.Add<Floating>(f =>
+			{
+				f.FrequencyMin = 1f;
+				f.FrequencyMax = 3f;
+				f.MagnitudeMin = 0.5f;
+				f.HomingDist = 2f;
+			});
 		}
 
 		/// <summary>

@@ -54,6 +54,11 @@ namespace GameHost
 			GameObject guts = Obj(".Guts");
 			guts.Add<UserSettings>();
 			guts.Add<CausticValues>();
+			// The seabed below the level, where the caustics of the light play.
+			MeshRenderer seabed = Sprite("Seabed", null, 0f, -30f, 10f);
+			seabed.sharedMaterial.SetVector("_CausticVec", Vector4.zero);
+			seabed.sharedMaterial.SetVector("_CausticVec2", Vector4.zero);
+			seabed.gameObject.Add<CausticEffect>();
 			Obj("RenderValues").Add<RenderValues>();
 			bool musicAfterNis = world == NisMusicWorld && level == NisMusicLevel;
 			GameObject music = Obj("Music");
@@ -238,7 +243,8 @@ namespace GameHost
 		/// <summary>
 		/// The squid's glows, trails and markers: the newborn glow gone at the first growth, the growth lesson
 		/// (its trigger collider switched off, the lesson comes by the event), bubbles that always point up, a
-		/// glow sized by the camera's distance, a trail off while swimming and a timed trail.
+		/// glow sized by the camera's distance, a trail off while swimming, a timed trail and the hypno ring, shown
+		/// at its material's alpha while the squid hypnotises.
 		/// </summary>
 		static void SquidExtras(GameObject squid)
 		{
@@ -274,6 +280,9 @@ namespace GameHost
 				t.StartFrame = 15;
 				t.DurationFrames = 60;
 			});
+			MeshRenderer ring = Sprite("Hypno Ring", squid);
+			ring.sharedMaterial.color = new Color(0.6f, 0.3f, 1f, 0.8f);
+			ring.gameObject.Add<HypnoArtController>();
 		}
 
 		/// <summary>A creature's material with the shader values the game's appearance scripts write.</summary>

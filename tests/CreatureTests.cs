@@ -48,13 +48,29 @@ public class CreatureTests : GameTest
 	}
 
 	[Fact]
-	public void PreyFishSwimsAwayFromTheBiggerSquid()
+	public void PreyFishSwimsAwayFromTheBiggerSquidWhileAJellyfishDriftsNearItsHome()
 	{
 		StartLevel(1, 1);
 		GameObject squid = GameObject.FindWithTag("Player");
 		FishStats prey = Fish("Prey Fish"), big = Fish("Big Fish");
 		Vector3 home = prey.transform.position;
-		Seconds(1f);
+		// The jellyfish is pushed anew every 1 to 3 s, and keeps within reach of its home.
+		Floating jelly = Host.Find("Jellyfish").GetComponent<Floating>();
+		int pushes = 0;
+		float farthest = 0f;
+		for (float t = 0f; t < 8f; t += Host.FrameTime)
+		{
+			float timer = jelly.NextForceTimer;
+			Host.Step();
+			if (jelly.NextForceTimer > timer)
+			{
+				pushes++;
+				Assert.InRange(jelly.NextForceTimer, jelly.FrequencyMin - Host.FrameTime, jelly.FrequencyMax);
+			}
+			farthest = Mathf.Max(farthest, (jelly.transform.position - GameHost.Creatures.JellyfishPosition).magnitude);
+		}
+		Assert.True(pushes >= 2);
+		Assert.InRange(farthest, 0.1f, 2f * jelly.HomingDist);
 		Assert.Equal(home, prey.transform.position);
 
 		Run(Right);

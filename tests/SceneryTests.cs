@@ -23,7 +23,8 @@ public class SceneryTests : GameTest
 	{
 		StartLevel(1, 1);
 		// As it loads: four copies of the patch's food within its radius, one of the two spare chests, a glow over
-		// the level's chest, the first world's sign only, no placeholder art, the hint up and the distant kelp off.
+		// the level's chest, the first world's sign only, no placeholder art, the hint up, the distant kelp off and
+		// the caustics on the seabed.
 		Vector3 patch = Host.Find("Food Patch").transform.position;
 		GameObject[] copies = Object.FindObjectsOfType<FunEdible>().Where(f => f.name == "Patch Food(Clone)").Select(f => f.gameObject).ToArray();
 		Assert.Equal(4, copies.Length);
@@ -38,6 +39,11 @@ public class SceneryTests : GameTest
 		Assert.True(Host.Find("Swim Hint").activeSelf);
 		Assert.False(Host.Find("Kelp").activeSelf);
 		Assert.Null(Host.Find("Ambush Fish(Clone)"));
+		// The light's caustics play over the seabed as the level's .Guts give them.
+		CausticValues caustics = GameObject.Find(".Guts").GetComponent<CausticValues>();
+		Material seabed = Host.Find("Seabed").GetComponent<Renderer>().sharedMaterial;
+		Assert.Equal(new Vector4(caustics.LgtDir.x, caustics.LgtDir.y, caustics.LgtDir.z, caustics.Intensity), seabed.GetVector("_CausticVec"));
+		Assert.Equal(new Vector4(caustics.Speed, caustics.Amplitude, caustics.Scale, caustics.Wrap), seabed.GetVector("_CausticVec2"));
 
 		// Along the path: the spawn trigger wakes its spawner, the kelp comes on as the camera nears it, and the hint
 		// is gone after its ten seconds.

@@ -99,11 +99,20 @@ public class SquidControlTests : GameTest
 
 		TakeLesson(GameHost.Extras.HypnoLessonPosition, "IGHC_W0L1_Hypno");
 		Assert.Equal(FishStats.Mode.IDLE, lurker.FishMode);
+		// The hypno ring shows at its material's alpha while the squid hypnotises, fades out after the lift and is off after.
+		MeshRenderer ring = Host.Find("Hypno Ring").GetComponent<MeshRenderer>();
+		float alpha = ring.sharedMaterial.color.a;
+		Assert.False(ring.enabled);
 		Run(TouchAt(Squid.transform.position));
 		Assert.True(Until(() => lurker.FishMode == FishStats.Mode.EMERGE, 4f));
 		Assert.Equal(SquidMove.Mode.HYPNO, move.SquidMode);
+		Assert.True(ring.enabled);
+		Assert.Equal(alpha, ring.sharedMaterial.color.a);
 		Run("lift");
+		Seconds(0.75f);
+		Assert.InRange(ring.sharedMaterial.color.a, 0.1f * alpha, 0.9f * alpha);
 		Assert.True(Until(() => move.SquidMode != SquidMove.Mode.HYPNO, 3f));
+		Assert.False(ring.enabled);
 		Assert.True(Until(() => lurker.FishMode == FishStats.Mode.CHASE, 2f));
 	}
 
