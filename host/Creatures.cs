@@ -12,6 +12,8 @@ namespace GameHost
 	/// </summary>
 	public static class Creatures
 	{
+		public static readonly Vector3 JellyfishPosition = new Vector3(-36f, 4f, 0f);
+
 		/// <summary>Animation names the fish scripts play; each gets a placeholder clip.</summary>
 		static readonly string[] FishAnims = { "idle", "swim", "swimTurnL", "swimTurnR", "lookAround", "trapped", "struggle" };
 
@@ -35,8 +37,6 @@ namespace GameHost
 			if (world == 0 && level == 1)
 				Jellyfish("Jellyfish", JellyfishPosition);
 		}
-
-		public static readonly Vector3 JellyfishPosition = new Vector3(-36f, 4f, 0f);
 
 		/// <summary>A creature that drifts, pushed now and then in a new direction, back toward its home once 2 units off.</summary>
 		static void Jellyfish(string name, Vector3 position)
