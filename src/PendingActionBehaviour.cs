@@ -10,7 +10,8 @@ public class PendingActionBehaviour : MonoBehaviour {
             if(PendingAction.Ready) {
                 try {
                     PendingAction.PerformActions();
-                } catch(System.Exception) {
+                } catch(System.Exception e) {
+                    Debug.LogError(e);
                 } finally {
                     // Runs at most once, and the component removes itself even when an action
                     // throws.

@@ -6,7 +6,7 @@ using FenvaVel.Logging;
 
 namespace FenvaVel.Action {
     public class ConditionalAction : PendingAction {
-        private readonly IEnumerable<Func<Boolean>> conditions;
+        private readonly IEnumerable<Func<Boolean>> conditions = new Func<Boolean>[0];
 
         /// <summary>
         /// True only when every condition holds; with no conditions it is true.

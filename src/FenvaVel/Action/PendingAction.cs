@@ -20,7 +20,9 @@ namespace FenvaVel.Action {
 
         public void PerformActions() {
             // Raises every subscribed action in the order it was added.
-            Actions();
+            if (Actions != null) {
+                Actions();
+            }
         }
 
         public override String ToString() {

@@ -303,7 +303,8 @@ namespace FenvaVel.Unity
 
 		/// <summary>
 		/// Fades every enabled state on the layer by deltaTime / stopTime per call, scaled by the
-		/// state's speed; call once per frame until it returns 0 or null.
+		/// state's speed above 1, so a held or slowed state still stops within stopTime; call once
+		/// per frame until it returns 0 or null.
 		/// </summary>
 		public static float? StopLayer(Animation animation, int layer, float stopTime)
 		{
@@ -320,8 +321,8 @@ namespace FenvaVel.Unity
 						if (state.layer == layer)
 						{
 							// Example: deltaTime 0.02 and stopTime 0.5 give 0.04 per call at speed
-							// 1, so a weight of 1 fades in 25 calls.
-							float fadeAmount = stepWeight * state.speed;
+							// 1 or below, so a weight of 1 fades in 25 calls.
+							float fadeAmount = stepWeight * Mathf.Max(state.speed, 1.0f);
 							if (state.weight > fadeAmount)
 							{
 								// Find time to end of anim if still playing so we know when all layers

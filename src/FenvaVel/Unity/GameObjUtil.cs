@@ -494,7 +494,7 @@ namespace FenvaVel.Unity
                             // the node.
                             foreach (TreeSnapshot child in specifiedChildren)
                             {
-                                if (child.Track(ignored))
+                                if (!(child is Ignored) && child.Track(ignored))
                                 {
                                     trackDeeper = child;
                                     break;

@@ -36,11 +36,13 @@ namespace FenvaVel.Unity.Math
                 {
                     // Gives [0, 360): 360 becomes 0.
                     case Range.ZeroTo360:
+                        angle %= 360.0f;
                         while (angle >= 360.0f) angle -= 360.0f;
                         while (angle < 0.0f) angle += 360.0f;
                         break;
                     // Gives (-180, 180]: -180 becomes 180, and 180 is kept.
                     case Range.Neg180To180:
+                        angle %= 360.0f;
                         while (angle > 180.0f) angle -= 360.0f;
                         while (angle <= -180.0f) angle += 360.0f;
                         break;
@@ -114,10 +116,12 @@ namespace FenvaVel.Unity.Math
                 switch (range)
                 {
                     case RangeRad.ZeroTo2PI:
+                        angle %= 2 * (float)System.Math.PI;
                         while (angle >= 2 * (float)System.Math.PI) angle -= 2 * (float)System.Math.PI;
                         while (angle < 0.0f) angle += 2 * (float)System.Math.PI;
                         break;
                     case RangeRad.NegPIToPI:
+                        angle %= 2 * (float)System.Math.PI;
                         while (angle > (float)System.Math.PI) angle -= 2 * (float)System.Math.PI;
                         while (angle <= -(float)System.Math.PI) angle += 2 * (float)System.Math.PI;
                         break;
