@@ -78,9 +78,6 @@ public class GameFlow : MonoBehaviour
 			yield return null;
 		}
 
-		// PausePanel stops time when its slide ends, so time is restarted a frame later.
-		yield return null;
-
 		Time.timeScale = m_timeScaleBeforePause;
 		FunGame.isPaused = false;
 

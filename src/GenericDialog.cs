@@ -31,6 +31,7 @@ public class GenericDialog : MonoBehaviour
 		isShowing = true;
 		Time.timeScale = 0;
 		this.gameObject.SetActive(true);
+		StopCoroutine("Timeout");
 		
 		if(titleText != null)
 			titleText.Text = title;
@@ -41,12 +42,18 @@ public class GenericDialog : MonoBehaviour
 			yesDel = yesDelegate;
 		if(noButton != null)
 			noDel = noDelegate;	
+		
+		if(noButton != null)
+			noButton.SetActive(true);
+		if(yesButton != null)
+			yesButton.SetActive(true);
 	}
 
 	public void			ShowOk(string title, string body, OnYesClicked yesDelegate, bool delayed = false)
 	{
 		isShowing = true;
 		this.gameObject.SetActive(true);
+		StopCoroutine("Timeout");
 		if(titleText != null)
 			titleText.Text = title;
 		if(bodyText != null)
@@ -88,6 +95,7 @@ public class GenericDialog : MonoBehaviour
 	{
 		isShowing = true;
 		this.gameObject.SetActive(true);
+		StopCoroutine("Timeout");
 		if(titleText != null)
 			titleText.Text = title;
 		if(bodyText != null)

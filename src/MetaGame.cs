@@ -172,22 +172,22 @@ public static class MetaGame
 		{
 			// IndexOf returns -1 when the level is not listed, so the step below then lands on the
 			// first override.
-			var index = AbsoluteLevel(currentWorld + 1, currentLevel);
+			var index = AbsoluteLevel(currentWorld, currentLevel);
 			var activeIndex = System.Array.IndexOf(activeLevels, index);
 			// Wraps past the last override back to the first.
 			activeIndex = (activeIndex + 1) % activeLevels.Length;
 			var nextAbsoluteLevel = activeLevels[activeIndex];
 
-			for (var w = 0; w < WORLD_COUNT; w++)
+			for (var w = WORLD_COUNT - 1; w >= 0; w--)
 			{
-				if (nextAbsoluteLevel < LEVEL_INDEX_START[w])
+				if (nextAbsoluteLevel >= LEVEL_INDEX_START[w])
 				{
 					currentWorld = w;
 					break;
 				}
 			}
 
-			currentLevel = nextAbsoluteLevel - LEVEL_INDEX_START[currentWorld];
+			currentLevel = nextAbsoluteLevel - LEVEL_INDEX_START[currentWorld] + 1;
 			return;
 		}
 

@@ -63,6 +63,7 @@ public class MoveWorldMap : MonoBehaviour {
 			
 			if(t.phase==TouchPhase.Began) {
 				startTouchPos = t.position;
+				touchPos = t.position;
 				startTouchTime = Time.time;
 				return;
 			}

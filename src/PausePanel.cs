@@ -67,7 +67,8 @@ public class PausePanel : MonoBehaviour {
 			col.enabled = true;	
 		}
 		
-		// Fully paused once the panel rests, even after sliding out.
-		Time.timeScale = 0f;
+		// Fully paused once the panel rests in; sliding out leaves the time to GameFlow's resume.
+		if(target < -3f)
+			Time.timeScale = 0f;
 	}
 }

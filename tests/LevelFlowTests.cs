@@ -111,6 +111,14 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(new[] { "GUI" }, Host.LoadedScenes);
 		Assert.False(Unlock_buyDialog.instance.shown);
 
+		// A drag slides the map and it glides to rest; a tap after it leaves the map where it is.
+		Transform map = Host.Find("World Map").transform;
+		Run("touch 800 400", "frames 2", "touch 600 400", "frames 10", "lift", "frames 30");
+		Vector3 rest = map.localPosition;
+		Assert.True(rest.x < 12f);
+		Run("touch 500 400", "lift", "frames 30");
+		Assert.Equal(rest, map.localPosition);
+
 		// An open level past world 1's first eight needs the purchase, which the stand-in never grants.
 		Run("click Level 1-9/Shell");
 		Assert.True(Unlock_buyDialog.instance.shown);
@@ -213,6 +221,22 @@ public class LevelFlowTests : GameTest
 	}
 
 	[Fact]
+	public void NextWithLevelOverridesGoesToTheFollowingListedLevelInItsOwnWorld()
+	{
+		MetaGame.Init();
+		MetaGame.SetLevelOverrides(new[] { 5, 10, 20 });
+		MetaGame.currentWorld = 0;
+		MetaGame.currentLevel = 6;
+		var visited = new List<(int world, int level)>();
+		for (int i = 0; i < 3; i++)
+		{
+			MetaGame.NextLevel();
+			visited.Add((MetaGame.currentWorld, MetaGame.currentLevel));
+		}
+		Assert.Equal(new[] { (1, 2), (2, 4), (0, 6) }, visited);
+	}
+
+	[Fact]
 	public void PauseSlidesThePanelInAndStopsTimeResumeRestoresItAndRestartAsksFirst()
 	{
 		StartLevel(1, 1);
@@ -267,6 +291,34 @@ public class LevelFlowTests : GameTest
 		Assert.True(Player.transform.position.x < 1f);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(FunGame.isPaused);
+	}
+
+	[Fact]
+	public void DialogsShowTheirButtonsAndAnEarlierTimeoutLeavesALaterDialogStanding()
+	{
+		Boot();
+		Run("frames 10");
+		GenericDialog dialog = GameObject.Find("Game").GetComponent<Game>().mainMenuDialog;
+
+		// A wait with a timeout, then a failure's OK before it runs out: the OK stays, and its button closes it.
+		dialog.ShowNoButtons("Contacting store", "", 0.5f);
+		dialog.ShowOk("Purchase Failed", "Try again", null, true);
+		Seconds(1f);
+		Assert.Equal("Purchase Failed", dialog.titleText.Text);
+		Assert.True(dialog.yesButton.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+		Run("click Main Menu Dialog/Yes Button", "frames 1");
+		Assert.False(dialog.gameObject.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+
+		// A question after them shows both answers; no calls back and time runs again.
+		bool no = false;
+		dialog.ShowYesNo("Reset", "Sure?", null, () => no = true);
+		Assert.True(dialog.yesButton.activeSelf && dialog.noButton.activeSelf);
+		Run("click Main Menu Dialog/No Button", "frames 1");
+		Assert.True(no);
+		Assert.False(dialog.gameObject.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]
