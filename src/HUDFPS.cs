@@ -40,7 +40,7 @@ public class HUDFPS : MonoBehaviour
 	void Update()
 	{
 	    timeleft -= Time.deltaTime;
-	    accum += Time.timeScale / Time.deltaTime;
+	    accum += 1f / Time.unscaledDeltaTime;
 	    ++frames;
 	    
 	    // Interval ended - update GUI text and start new interval

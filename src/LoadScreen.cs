@@ -33,6 +33,8 @@ public class LoadScreen : MonoBehaviour {
 	    print(message);
 		Debug.Log(LoadScreenCount + "loadScreenCount-----------------");
 		gameObject.SetActive(true);
+		// Stops a running hide fade, as HideLoadScreen stops a show.
+		StopAllCoroutines();
 		StartCoroutine(ShowRoutine(message,includeText));
 	}
 	

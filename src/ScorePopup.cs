@@ -26,6 +26,8 @@ public class ScorePopup : MonoBehaviour {
 	}
 	
 	public void Show(int points) {
+		// Awards what an earlier show of this popup still holds before taking the new points.
+		FinishPopup();
 		pointsToAward = points;
 		
 		myTransform.localPosition = origPos;
@@ -79,6 +81,7 @@ public class ScorePopup : MonoBehaviour {
 		if(pointsToAward > 0) {
 			StopCoroutine("ShowPopup");
 			WorldInfo.instance.AddScore(pointsToAward);
+			pointsToAward = 0;
 		}
 	}
 }

@@ -126,11 +126,10 @@ public class TutorialManager : MonoBehaviour
 
 	private void Update()
 	{
-		// Counts down in real frames; with the Pause style timeScale is zero, so deltaTime is zero
-		// and the timer never expires while paused.
+		// Counts down in real time, so it also expires with the Pause style, where timeScale is zero.
 		if (ignoreButtonTimer != null)
 		{
-			ignoreButtonTimer = ignoreButtonTimer - Time.deltaTime;
+			ignoreButtonTimer = ignoreButtonTimer - Time.unscaledDeltaTime;
 			if (ignoreButtonTimer <= 0.0f)
 				ignoreButtonTimer = null;
 				
@@ -219,7 +218,8 @@ public class TutorialManager : MonoBehaviour
 					{
 						// Marking the lesson seen writes to PlayerPrefs so it is not shown again
 						// in later sessions.
-						storage[lesson.Value] = true;
+						if (storage != null)
+							storage[lesson.Value] = true;
 						lesson = null;
 					}
 					mode = LessonMode.None;

@@ -115,6 +115,18 @@ public class ItemTests : GameTest
 	}
 
 	[Fact]
+	public void SamePopupShownTwiceInQuickSuccessionAwardsBothItsPoints()
+	{
+		StartLevel(1, 1);
+		int score = WorldInfo.instance.currScore;
+		ScorePopupManager popups = ScorePopupManager.instance;
+		popups.ShowPopup(popups.predatorPopup, WorldInfo.DEFEAT_PREDATOR_SCORE);
+		popups.ShowPopup(popups.predatorPopup, WorldInfo.DEFEAT_PREDATOR_SCORE);
+		Seconds(4f);
+		Assert.Equal(score + 2 * WorldInfo.DEFEAT_PREDATOR_SCORE, WorldInfo.instance.currScore);
+	}
+
+	[Fact]
 	public void InkWakesTheTorpedoRayWhichFollowsItShocksTheDarkAreaOpenAndLeaves()
 	{
 		StartLevel(1, 1);

@@ -77,6 +77,25 @@ public class MetaTests : GameTest
 	}
 
 	[Fact]
+	public void LessonShownWithThePauseStyleStopsTimeAndItsButtonClosesItAfterASecond()
+	{
+		StartLevel(1, 1);
+		Find<TutorialManager>("Gameplay").Presentation = TutorialManager.PresentationStyle.Pause;
+		Run("touch 512 100");
+		GameObject window = Host.Find("Tutorial/TextAndImage");
+		for (int i = 0; i < 90 && !window.activeInHierarchy; i++)
+			Run("frames 1");
+		Assert.True(window.activeInHierarchy);
+		Assert.Equal(0f, Time.timeScale);
+
+		Run("lift");
+		Seconds(1.2f);
+		Run("click Tutorial/Button", "frames 1");
+		Assert.False(window.activeInHierarchy);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
 	public void MetCreatureIsCountedAndShownNewInTheGalleryUntilViewedAlsoAfterRestart()
 	{
 		StartLevel(1, 1);
@@ -202,6 +221,16 @@ public class MetaTests : GameTest
 		}
 		Assert.True(File.Exists(Path.Combine(saveFolder, capture.Filename + "0.png")));
 		Assert.True(File.Exists(Path.Combine(saveFolder, capture.Filename + "1.png")));
+
+		// Paused, time stands still; after the resume the counter still shows the frames drawn.
+		Run("click Pause Button");
+		Seconds(1f);
+		Run("click Resume");
+		for (int i = 0; i < 40; i++)
+		{
+			Run("frames 1");
+			Assert.Equal(string.Format("{0:F2}", 30f), Find<SpriteText>("FPS").Text);
+		}
 
 		Run("click Pause Button", "click Pause Panel/Menu");
 		Seconds(4f);

@@ -117,5 +117,16 @@ public class SceneryTests : GameTest
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(Host.Find("Load Screen").activeSelf);
 		Assert.Equal(Host.Find("Next Area").transform, Host.Find("Reef Encounter(Clone)").transform.parent);
+
+		// Shown again while it fades out, as a next load right after one, it stays up.
+		LoadScreen screen = LoadScreen.instance;
+		screen.ShowLoadScreen("", false);
+		Run("frames 12");
+		screen.HideLoadScreen();
+		Run("frames 3");
+		screen.ShowLoadScreen("", false);
+		Run("frames 12");
+		Assert.True(screen.gameObject.activeSelf);
+		Assert.Equal(Color.black, screen.loadScreenMat.color);
 	}
 }
