@@ -27,7 +27,7 @@ public class GalleryTracker
 		for(int i = 0; i < MAX_ITEMS; ++i)
 		{
 			// Slots are read in order, and m_highestIndex ends at the last slot read.
-			string galleryName = PlayerPrefs.GetString("GalleryName_"+i, null);
+			string galleryName = PlayerPrefs.GetString("GalleryName_"+i, string.Empty);
 			if(galleryName != string.Empty)
 			{
 				m_names[i] = galleryName;

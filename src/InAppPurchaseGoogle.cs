@@ -49,6 +49,7 @@ public class InAppPurchaseGoogle : InAppPurchaseProvider
         if (!this.productsLoaded)
         {
             InAppPurchase.instance.NotifyPurchaseFailed("Contacting store to refresh product list, try again in a few seconds.", true);
+            this.toPurchaseOnInit = null;
             this.InitGoogle();
             return;
         }
@@ -156,6 +157,11 @@ public class InAppPurchaseGoogle : InAppPurchaseProvider
         this.googleInited = false;
         this.googleIniting = false;
         this.sdkOnline = false;
+        if (this.toPurchaseOnInit != null)
+        {
+            this.toPurchaseOnInit = null;
+            InAppPurchase.instance.NotifyPurchaseFailed(reason, true);
+        }
     }
 
     private IEnumerator ConsumeItems(List<StoreItem> items)
