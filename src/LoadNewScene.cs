@@ -130,7 +130,7 @@ public class LoadNewScene : MonoBehaviour
             {
                 PanelEves.instance.hideMoreGame();
             }
-            if (Bt_Interface.Moregames == 1)
+            else if (Bt_Interface.Moregames == 1)
             {
                 PanelEves.instance.showMoreGame();
             }

@@ -36,14 +36,14 @@ public class UserSettings : MonoBehaviour
 		}
 		SettingsCategory category = categories[categoryName];
 		
-		// A type mismatch only logs an error. The code still falls through, hands the existing
-		// value to this listener and subscribes it.
+		// A type mismatch logs an error and the listener is not added.
 		if (category.ContainsKey(settingName))
 		{
 			if (!(category[settingName].type.Equals(type)))
 			{
 				Debug.Error("Failed to add listener " + listener.Target.ToString() + "." + listener.Method.Name +
 				                    "; type " + type.ToString() + " differs from existing type " + category[settingName].type);
+				return;
 			}
 		}
 		else
