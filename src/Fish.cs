@@ -553,10 +553,10 @@ public class Fish : Kinetic
                 Orientation = forceOrientation.Value;
             else
             {
-                float angleDiffLeft = Mathf.Abs(rigidbody.rotation.eulerAngles.y -
-                    LookLeftRotation.eulerAngles.y);
-                float angleDiffRight = Mathf.Abs(rigidbody.rotation.eulerAngles.y -
-                    LookRightRotation.eulerAngles.y);
+                float angleDiffLeft = Mathf.Abs(Mathf.DeltaAngle(rigidbody.rotation.eulerAngles.y,
+                    LookLeftRotation.eulerAngles.y));
+                float angleDiffRight = Mathf.Abs(Mathf.DeltaAngle(rigidbody.rotation.eulerAngles.y,
+                    LookRightRotation.eulerAngles.y));
                 Orientation = angleDiffLeft < angleDiffRight ?
                     Squid.Creature.Orientation.Left : Squid.Creature.Orientation.Right;
             }

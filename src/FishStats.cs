@@ -668,9 +668,9 @@ protected override void Update()
     GameObject detectTarget = null;
     float detectExpansion = 1f; // Increase in detect radius, used in predator chasing mode
 
-    // During another predator's chase, every fish reacts to the chaser instead of the player, at
-    // 1.5x detect range.
-    if (FunGame.chase.IsPredatorChasing) {
+    // During another predator's chase, every other fish reacts to the chaser instead of the player,
+    // at 1.5x detect range.
+    if (FunGame.chase.IsPredatorChasing && FunGame.chase.Chaser != gameObject) {
         detectTarget = FunGame.chase.Chaser;
         detectExpansion = 1.5f;
     } else if (detectSquid != null) {

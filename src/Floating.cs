@@ -128,7 +128,8 @@ public class Floating : Kinetic
             float homingStartDist = HomingDist * HomingRatio;
             float homingEndDist = HomingDist - homingStartDist;
 
-            float angleLimitFac = Mathf.Clamp01((offsetToHome.magnitude - homingStartDist) / homingEndDist);
+            // Without homing the push may take any direction, however far from home.
+            float angleLimitFac = Homing ? Mathf.Clamp01((offsetToHome.magnitude - homingStartDist) / homingEndDist) : 0f;
             float angleLimitMax = 180 - angleLimitFac * 90;
             float angleHypotLimit = Random.Range(-angleLimitMax, angleLimitMax);
 

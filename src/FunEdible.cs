@@ -154,7 +154,9 @@ public class FunEdible : MonoBehaviour
 		m_suckToTentacleTimer = null;
 		m_popTimer = null;
 
-		// The random first delay spreads the checks of many edibles across frames.
+		// The random first delay spreads the checks of many edibles across frames. A check still
+		// pending is dropped first, so a restart never runs two loops.
+		CancelInvoke("CheckDistance");
 		Invoke("CheckDistance", UnityEngine.Random.Range(0.2f, POP_TIME));
 	}
 	

@@ -45,8 +45,7 @@ public class HydeFromDangerFish : JekyllAndHydeHandler
 
 	protected override void Update()
 	{
-        // Awake is called again from the base class every frame.
-        base.Awake();
+        base.Update();
         
         if (null != this.JekyllAndHyde)
         {

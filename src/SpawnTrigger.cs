@@ -42,8 +42,9 @@ public class SpawnTrigger : MonoBehaviour
         }
 
         if( destroyAfterSpawn ) {
-            // This destroys only this component, not the GameObject, so the trigger fires at most
-            // once.
+            // This destroys only this component, not the GameObject, at the end of the frame; the
+            // list is emptied at once, so another entry in the same step spawns nothing more.
+            spawners.Clear();
             Destroy(this);
         }
     }

@@ -267,7 +267,11 @@ public class Spawner : MonoBehaviour
                     float y = (float)rnd.NextDouble() * MaxRadius * 2 - MaxRadius;
                     positionRelInfinity = new Vector2( x, y );
                 }
-                while ( Mathf.Abs( positionRelInfinity.x ) < MinRadius && Mathf.Abs( positionRelInfinity.y ) < MinRadius );
+                while ( MinRadius < MaxRadius && Mathf.Abs( positionRelInfinity.x ) < MinRadius && Mathf.Abs( positionRelInfinity.y ) < MinRadius );
+                // With no room between the two squares the point is pushed out onto the outer one.
+                if( MaxRadius > 0 && MinRadius >= MaxRadius ) {
+                    positionRelInfinity *= MaxRadius / Mathf.Max( Mathf.Abs( positionRelInfinity.x ), Mathf.Abs( positionRelInfinity.y ) );
+                }
                 break;
         }
 

@@ -71,7 +71,26 @@ public class CreatureTests : GameTest
 		}
 		Assert.True(pushes >= 2);
 		Assert.InRange(farthest, 0.1f, 2f * jelly.HomingDist);
+		// Without homing, far from home, pushes take it farther away as well.
+		jelly.Homing = false;
+		jelly.transform.position = GameHost.Creatures.JellyfishPosition + new Vector3(10f, 0f, 0f);
+		int outward = 0;
+		for (float t = 0f; t < 16f; t += Host.FrameTime)
+		{
+			float timer = jelly.NextForceTimer;
+			Vector3 velocity = jelly.rigidbody.velocity;
+			Host.Step();
+			if (jelly.NextForceTimer > timer && Vector3.Dot(jelly.rigidbody.velocity - velocity, jelly.transform.position - GameHost.Creatures.JellyfishPosition) > 0.2f)
+				outward++;
+		}
+		Assert.True(outward > 0);
 		Assert.Equal(home, prey.transform.position);
+		// A fish come to rest turned a little short of facing right settles facing right.
+		Fish still = prey.GetComponent<Fish>();
+		still.Orientation = Squid.Creature.Orientation.Active;
+		still.transform.rotation = Quaternion.Euler(0f, 355f, 0f);
+		Host.Step();
+		Assert.Equal(Squid.Creature.Orientation.Right, still.Orientation);
 
 		Run(Right);
 		Seconds(1f);
@@ -99,6 +118,14 @@ public class CreatureTests : GameTest
 			Assert.True(Mathf.Abs(f.transform.position.x - spawner.position.x) <= 1.5f);
 			Assert.True(Mathf.Abs(f.transform.position.y - spawner.position.y) <= 1.5f);
 		});
+		// With the inner square as wide as the outer one, thirty more fish are placed at once, on its outline.
+		Spawner spawns = spawner.GetComponent<Spawner>();
+		spawns.MinRadius = spawns.MaxRadius;
+		spawns.Count = 30;
+		Assert.True(System.Threading.Tasks.Task.Run(() => spawns.Spawn()).Wait(5000));
+		Assert.Equal(33, spawner.GetComponentsInChildren<FishStats>().Length);
+		Assert.All(spawner.GetComponentsInChildren<FishStats>().Skip(3), f => Assert.Equal(1.5f,
+			Mathf.Max(Mathf.Abs(f.transform.position.x - spawner.position.x), Mathf.Abs(f.transform.position.y - spawner.position.y)), 3));
 
 		Run(Right);
 		Assert.True(Within(14f, () => school.All(f => !f.gameObject.activeSelf)));

@@ -45,11 +45,17 @@ public class SceneryTests : GameTest
 		Assert.Equal(new Vector4(caustics.LgtDir.x, caustics.LgtDir.y, caustics.LgtDir.z, caustics.Intensity), seabed.GetVector("_CausticVec"));
 		Assert.Equal(new Vector4(caustics.Speed, caustics.Amplitude, caustics.Scale, caustics.Wrap), seabed.GetVector("_CausticVec2"));
 
-		// Along the path: the spawn trigger wakes its spawner, the kelp comes on as the camera nears it, and the hint
-		// is gone after its ten seconds.
+		// Along the path: the spawn trigger wakes its spawner once, though a second body rides in with the squid, the
+		// kelp comes on as the camera nears it, and the hint is gone after its ten seconds.
+		GameObject rider = new GameObject("Rider");
+		rider.transform.parent = Squid.transform;
+		rider.transform.localPosition = Vector3.zero;
+		rider.AddComponent<SphereCollider>().radius = Squid.GetComponent<SphereCollider>().radius;
+		rider.AddComponent<Rigidbody>();
 		Assert.True(SwimTo(Scenery.SpawnTriggerPosition, 15f));
 		Seconds(0.5f);
 		Assert.Equal(3, Host.Find("Ambush Spawner").transform.childCount);
+		Object.Destroy(rider);
 		Assert.True(Host.Find("Kelp").activeSelf);
 		Seconds(5f);
 		Assert.False(Host.Find("Swim Hint").activeSelf);

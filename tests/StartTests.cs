@@ -20,7 +20,15 @@ public class StartTests : GameTest
 		Assert.Contains("w0_lvl_01", Host.LoadedScenes);
 
 		GameObject squid = GameObject.FindWithTag("Player");
+		// The first food, made inedible and edible again, is eaten as any other: 0.8 s on the tentacle, then gone.
+		FunEdible food = Host.Find("Food 1").GetComponent<FunEdible>();
+		food.MakeInedible();
+		food.MakeEdible();
 		Run("touch 1000 384");
+		int held = 0;
+		for (; food != null; Host.Step())
+			held += food.IsEaten ? 1 : 0;
+		Assert.InRange(held * Host.FrameTime, 0.75f, 0.9f);
 		Seconds(1f);
 		Assert.True(squid.transform.position.x > 2f);
 		Seconds(13f);
