@@ -113,12 +113,16 @@ public class ChaseMan : MonoBehaviour
 					squidRole.Animator = FunGame.player.GetComponent<AnimHelper>();
 				}
 
-				// A handler is added on every call and never removed, so each later play also runs
-				// the earlier handlers.
-				m_baitingNis.OnComplete += nis =>
+				// The handler keeps the chaser of this call and removes itself when the NIS
+				// completes, so a later play runs only its own.
+				GameObject chaser = m_chaser;
+				System.Action<Nis> onComplete = null;
+				onComplete = nis =>
 					{
-						_EndBaiting(m_chaser, second);
+						m_baitingNis.OnComplete -= onComplete;
+						_EndBaiting(chaser, second);
 					};
+				m_baitingNis.OnComplete += onComplete;
 				m_baitingNis.Play();
 			}
 			else
@@ -161,8 +165,8 @@ public class ChaseMan : MonoBehaviour
 
 				// hide squid to prevent confusing player
 				m_playerRenderObject = FunGame.player.GetComponentInChildren<SkinnedMeshRenderer>().gameObject;
-				// This object stays hidden until _ExitCutscene turns it back on, so the cut-scene
-				// has to reach EXIT.
+				// This object stays hidden until _ExitCutscene turns it back on, when the cut-scene
+				// reaches EXIT or the squid dies.
 				m_playerRenderObject.SetActive(false);
 
 				m_cutScenePart = CutScenePart.START;
@@ -302,6 +306,8 @@ public class ChaseMan : MonoBehaviour
 	{
 		if (m_mode != Mode.NONE)
 		{
+			// A cut-scene cut short by the death shows the squid again and ends the NIS.
+			if (m_mode == Mode.PREDATOR_VS_PREDATOR) _ExitCutscene();
 			Camera.main.GetComponent<LookAtTarget>().ExitFeatureMode();	// just in case
 			_StopChase();
 		}

@@ -71,9 +71,9 @@ public class TorpedoRay : MonoBehaviour {
 			else StartCoroutine(GoToWaypoint(other.transform.position));
 		}
 		if(other.GetComponent<TorpedoDarkArea>() != null && CanSeeDarkArea(other.transform.position)) {
-			StopCoroutine("InkTimeout");
-			// Disabled so later ink or dark areas can't start other routines during the one-way
-			// clear sequence.
+			// The timeout and any earlier ink-follow move are stopped, and the trigger disabled, so
+			// nothing turns it back on or starts other routines during the one-way clear sequence.
+			StopAllCoroutines();
 			collider.enabled = false;
 			StartCoroutine(DoInkedBehaviour(other.transform.position));
 		}
@@ -287,7 +287,7 @@ public class TorpedoRay : MonoBehaviour {
 	/// </summary>
 	IEnumerator GoBackToStart() {
 		myAudio.Stop();
-		myParticles.renderer.enabled = false;
+		if(myParticles) myParticles.renderer.enabled = false;
 		
 		collider.enabled = false;
 		
@@ -311,7 +311,7 @@ public class TorpedoRay : MonoBehaviour {
 		yield return StartCoroutine("EaseIntoRotation");
 		collider.enabled = true;
 		
-		myParticles.renderer.enabled = true;
+		if(myParticles) myParticles.renderer.enabled = true;
 		myAudio.Play();
 	}
 	

@@ -132,9 +132,32 @@ public class ItemTests : GameTest
 		Seconds(5f);
 		Assert.False(Host.Find("Dark Area").GetComponent<Collider>().enabled);
 		Assert.False(Host.Find("Dark Area/Murk").GetComponent<ParticleSystem>().isPlaying);
-		Seconds(6f);
+		// On its way out the ray takes no more notice of ink: its trigger stays off.
+		for (float t = 0f; t < 6f; t += Host.FrameTime, Host.Step())
+			Assert.False(ray.GetComponent<Collider>().enabled);
 		Assert.Equal(score + WorldInfo.DEFEAT_PREDATOR_SCORE, WorldInfo.instance.currScore);
 		Assert.False(ray.activeSelf);
+	}
+
+	[Fact]
+	public void TorpedoRayWithoutSparksFollowsInkAwayFromTheDarkAreaAndGoesBackToRestWhenItRunsOut()
+	{
+		StartLevel(1, 1);
+		PlayerPrefs.SetInt(Inker.CAN_INK_KEY, 1);
+		GameObject ray = Host.Find("Torpedo Ray");
+		ray.GetComponent<TorpedoRay>().myParticles = null;
+		SwimTo(Items.RayPosition - new Vector3(4f, 0f, 0f), 10f);
+		Seconds(2f);
+
+		Vector3 tap = Camera.main.WorldToScreenPoint(Squid.transform.position);
+		string touch = string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0}", tap.x, tap.y);
+		Run(touch, "frames 1", "lift", "frames 1", touch, "frames 1", "lift", "frames 1");
+		Seconds(5f);
+		Assert.True(ray.transform.position.x < Items.RayPosition.x - 1f);
+		Seconds(20f);
+		Assert.True((ray.transform.position - Items.RayPosition).magnitude < 0.01f);
+		Assert.True(ray.GetComponent<Collider>().enabled);
+		Assert.True(Host.Find("Dark Area").GetComponent<Collider>().enabled);
 	}
 
 	[Fact]
