@@ -148,7 +148,7 @@ public class HypnoOrganizer : MonoBehaviour {
                 // The epsilon lets a heading exactly minHeadingDiff away count as clear despite
                 // float rounding.
                 if(Mathf.Abs(diff) < minHeadingDiff - Angle.Deg.Epsilon) {
-                    if(test == null || (adjustPositive && diff > test.HeadingDiff) || (!adjustPositive && diff < test.HeadingDiff)) {
+                    if(test == null || (adjustPositive && diff < test.HeadingDiff) || (!adjustPositive && diff > test.HeadingDiff)) {
                         test = new HeadingTest(usedHeadings[headingIndex], diff);
                     }
                 }

@@ -208,11 +208,12 @@ public class OutroMovie : MonoBehaviour
 		cam4.enabled = false;
 		cam5.enabled = true;
 
-		while(Time.time - startTime<swapToCam6At)
+		while(Time.time - startTime<swapToCam5At)
 		{
 			yield return null;
 		}
 		
+		// Grows 3.2 to 6.1 over 1.5 s as camera 5 takes over, well before the shrink below.
 		alphieTweenScale.duration = 1.5f;
 		alphieTweenScale.from = new Vector3(3.2f,3.2f,3.2f);
 		alphieTweenScale.to = new Vector3(6.1f,6.1f,6.1f);

@@ -27,6 +27,7 @@ public class RenderValues : MonoBehaviour {
 		RenderSettings.fogStartDistance = fogStart;
 		RenderSettings.fogEndDistance = fogEnd;
 		RenderSettings.fogDensity = fogDensity;
+		RenderSettings.fogColor = fogColor;
 		RenderSettings.ambientLight = ambientColor;
 		
 	}

@@ -81,10 +81,12 @@ public class ToggleParticle : MonoBehaviour, INeedsImmobilization
 				{
 					// The sound fades out when the hazard turns off and restarts at full volume
 					// when it turns on.
-					StartCoroutine(FadeSound());
+					StartCoroutine("FadeSound");
 					
 				} else {
 					
+					// A fade still running would silence the sound started here.
+					StopCoroutine("FadeSound");
 					PlayAudio();
 				}
 			}

@@ -391,6 +391,9 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(1.5f, hero.localScale.x, 3);
 		Assert.True(WaitFor(() => Near(outro.alphieTweenColor.color, Color.black), 5f));
 		Assert.True(WaitFor(() => hero.localScale.x >= 2.5f, 4f));
+		Assert.True(WaitFor(() => outro.cam5.enabled, 4f));
+		Assert.True(WaitFor(() => hero.localScale.x >= 6f, 2f));
+		Assert.True(outro.cam5.enabled);
 		Assert.True(WaitFor(() => outro.cam6.enabled, 10f));
 		Assert.False(outro.cam5.enabled);
 		Assert.True(WaitFor(() => Near(outro.alphieTweenColor.color, Color.white) && hero.localScale.x == 1f, 2f));
