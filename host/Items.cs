@@ -63,13 +63,14 @@ namespace GameHost
 		}
 
 		/// <summary>
-		/// A rock whose model glows until the squid hides in the spot beside it; the spot tints the squid to the
-		/// rock's colour.
+		/// A rock whose model and ledge glow until the squid hides in the spot beside it; the spot tints the squid
+		/// to the rock's colour.
 		/// </summary>
 		static void Camouflage(string name, Vector3 position)
 		{
 			GameObject rock = Obj(name, null, position.x, position.y, position.z);
 			Sprite("Model", rock).sharedMaterial.SetFloat("_GlowIntensity", 1f);
+			Sprite("Ledge", rock, 1.5f, -1f, 0f).sharedMaterial.SetFloat("_GlowIntensity", 1f);
 			GameObject spot = Obj("Camouflage Spot", rock);
 			spot.Add<SphereCollider>(c =>
 			{

@@ -160,6 +160,8 @@ public class AnimHelper : MonoBehaviour
 
                     if (crossFadeParam != null && crossFadeParam.Layers.Count > 0)
                     {
+                        // A new fade for this animation replaces its last one.
+                        fadeOutLayersList.RemoveAll(fol => (fol.PrimaryAnim == name));
                         fadeOutLayersList.Add(new FadeOutLayers(name, crossFadeParam.Layers));
                     }
                 }
@@ -725,7 +727,7 @@ public class AnimHelper : MonoBehaviour
               {
                   const bool kIsActive = true;
                   
-                  return animObject.AnimComponent.enabled && (animObject.AnimComponent.gameObject.active == kIsActive);
+                  return animObject.AnimComponent != null && animObject.AnimComponent.enabled && (animObject.AnimComponent.gameObject.active == kIsActive);
               });
             
             activeAnimObject = matchingAnimObjects.FirstOrDefault();
@@ -924,7 +926,7 @@ public class AnimHelper : MonoBehaviour
                 {
                     foreach (AnimationState animState in animComponent)
                     {
-                        if (animState.name.StartsWith(prefix) && animState.name.EndsWith(postfix))
+                        if (animState.name.StartsWith(prefix) && animState.name.EndsWith(postfix) && animState.name.Length >= prefix.Length + postfix.Length)
                         {
                             string mapping = animState.name.Substring(prefix.Length, animState.name.Length - prefix.Length - postfix.Length);
                             animMappings[mapping] = animState.name;

@@ -165,6 +165,12 @@ public class Appearance : ShaderInterface
 		// Call the base..
 		base.Update();
 
+		// Without a renderer Awake made no shader parameters, so there is nothing to update..
+		if (this.shaderTintColor == null)
+		{
+			return;
+		}
+
 		// Update again..
 		this.UpdateTintValues();
 		this.UpdateFogValues();

@@ -41,11 +41,9 @@ public class CamouflageSpot : MonoBehaviour {
   void EnableGlow() {
     if (CamoRendererList != null) {
       foreach (Renderer render in CamoRendererList) {
-        // Stops after the first matching renderer, so only one regains glow on exit while all lost
-        // it on enter.
+        // Every renderer that lost its glow on enter gets it back on exit.
         if (render.material.HasProperty("_GlowIntensity")) {
           render.material.SetFloat("_GlowIntensity", 1);
-          break;
         }
       }
     }

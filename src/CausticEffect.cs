@@ -54,7 +54,7 @@ public class CausticEffect : ShaderInterface
 	// Handles caustic shader..
 	void UpdateCausticValues()
 	{
-		if (this.caustics != null)
+		if (this.caustics != null && this.shaderCausticVec1 != null && this.shaderCausticVec2 != null)
 		{
 			// An intensity of zero or less sends zero vectors, which turns the effect off while
 			// keeping it under control.

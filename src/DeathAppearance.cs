@@ -64,7 +64,11 @@ public class DeathAppearance : ShaderInterface
 		// While alive the target is zero; when dead it fades toward DeathIntensity at the death
 		// fade speed.
 		float intensity = this.Dead ? this.DeathIntensity : 0;
-		this.shaderDeathIntensity.Set(intensity);
+		// Without a renderer Awake made no parameter..
+		if (this.shaderDeathIntensity != null)
+		{
+			this.shaderDeathIntensity.Set(intensity);
+		}
 	}
 
 	#endregion

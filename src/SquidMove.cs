@@ -319,10 +319,12 @@ public class SquidMove : MonoBehaviour, Squid.Nis.INeedsImmobilization {
 
         _UpdateColour();
         
-        // Must be cleared before the mode switch, because _ApplyCurrentEffectsToSquid reads the
-        // previous value to run its Into/Leaving debounce.
-        swimmingVsCurrent = SwimmingVsCurrent.None;
         _UpdateMode();
+        // Kept while the squid swims in a current, because _ApplyCurrentEffectsToSquid reads the
+        // previous value to run its Into/Leaving debounce; cleared otherwise.
+        if (m_mode != Mode.SWIM || m_currentForce.sqrMagnitude <= 0) {
+            swimmingVsCurrent = SwimmingVsCurrent.None;
+        }
         switch (m_mode) {
         case Mode.IDLE:
             if (IsTryingToCamouflage && !m_camouflageStartIssued) {
@@ -425,9 +427,9 @@ public class SquidMove : MonoBehaviour, Squid.Nis.INeedsImmobilization {
             swimmingVsCurrent = SwimmingVsCurrent.Into;
         }
 
-        // Reads the value from the previous frame, so Update must reset swimmingVsCurrent to None
-        // before _UpdateMode and before this method. Into only changes to Leaving when the squid
-        // faces forward again, and becomes With only after a forward stretch of 0.2 s.
+        // Reads the value from the previous frame, which Update keeps while the squid swims in the
+        // current. Into only changes to Leaving when the squid faces forward again, and becomes
+        // With only after a forward stretch of 0.2 s.
         if (swimmingVsCurrent == SwimmingVsCurrent.Into && forwards) {
             // Debounce to allow temporary small changes without issuing feedback.
             swimmingVsCurrent = SwimmingVsCurrent.Leaving;
@@ -944,7 +946,7 @@ public class SquidMove : MonoBehaviour, Squid.Nis.INeedsImmobilization {
             MoveAwayFromObject(gameObj);
             
             // Don't relapse into IGNOREINPUT if we don't need to.
-            if (m_mode != Mode.DAMAGE && m_mode != Mode.DEATH && m_mode != Mode.IGNOREINPUT || m_ignoreInputEnd != null) {
+            if (m_mode != Mode.DAMAGE && m_mode != Mode.DEATH && (m_mode != Mode.IGNOREINPUT || m_ignoreInputEnd != null)) {
                 m_ignoreInputEnd = Time.time + IgnoreInputTime;
                 _Enter(SquidMove.Mode.IGNOREINPUT);
             }
@@ -1082,6 +1084,7 @@ public class SquidMove : MonoBehaviour, Squid.Nis.INeedsImmobilization {
         
         m_growing = true;
         m_moveController.Freeze();
+        m_ignoreInputEnd = null;
         _Enter(SquidMove.Mode.IGNOREINPUT);
     }
 

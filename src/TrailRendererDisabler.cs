@@ -44,7 +44,7 @@ public class TrailRendererDisabler : MonoBehaviour
                     // trail time of 0.5 keeps it off for 0.5 s.
                     case DisableType.Reset:
                         float? timer1 = this.timer;
-                        if(timer1 != null && timer1 > 0)
+                        if(timer1 != null)
                         {
                             this.timer -= deltaTime;
                             if(this.timer <= 0)

@@ -26,6 +26,8 @@ public class ItemTests : GameTest
 		Assert.Equal(0.3f, tint.r, 2);
 		Assert.Equal(0.5f, tint.g, 2);
 		Assert.Equal(0.9f, Skin.GetFloat("_RimIntensity"), 2);
+		Renderer[] rock = { Host.Find("Camouflage Rock/Model").GetComponent<Renderer>(), Host.Find("Camouflage Rock/Ledge").GetComponent<Renderer>() };
+		Assert.All(rock, r => Assert.Equal(0f, r.material.GetFloat("_GlowIntensity")));
 
 		// Food drifting into reach of the hidden squid is left alone; once it swims off it is eaten.
 		GameObject food = Host.Find("Food 10");
@@ -38,6 +40,7 @@ public class ItemTests : GameTest
 		Assert.True(Squid.GetComponent<SquidStats>().IsDetectable);
 		Assert.True(Squid.GetComponent<SquidEat>().FoodLevel > 0f);
 		Assert.True(Skin.GetColor("_Color").g > 0.95f);
+		Assert.All(rock, r => Assert.Equal(1f, r.material.GetFloat("_GlowIntensity")));
 	}
 
 	[Fact]
@@ -53,6 +56,28 @@ public class ItemTests : GameTest
 		Seconds(1.5f);
 		Assert.False(Squid.GetComponent<BioGlowTracker>().IsBioGlow());
 		Assert.True(Skin.GetFloat("_BioIntensity") < 0.5f);
+	}
+
+	[Fact]
+	public void LooksOnAnObjectWithoutARendererRunTheirFramesWithoutFailing()
+	{
+		StartLevel(1, 1);
+		System.IO.TextWriter console = System.Console.Out;
+		var log = new System.IO.StringWriter();
+		System.Console.SetOut(log);
+		try
+		{
+			GameObject bare = new GameObject("Bare");
+			bare.AddComponent<Appearance>();
+			bare.AddComponent<CausticEffect>();
+			bare.AddComponent<DeathAppearance>();
+			Seconds(0.5f);
+		}
+		finally
+		{
+			System.Console.SetOut(console);
+		}
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
 	[Fact]

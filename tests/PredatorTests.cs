@@ -145,4 +145,30 @@ public class PredatorTests : GameTest
 		Assert.True(WaitFor(() => health.RecoveryTimer == null, 2f));
 		Assert.Equal(HealthManager.StartingHP - 1f, health.CurrentHP);
 	}
+
+	[Fact]
+	public void SecondCreatureTouchingTheSquidDuringItsRecoveryBouncesItButLeavesAFreshHitPlaying()
+	{
+		StartLevel(1, 1);
+		GameObject attacker = Host.Find("Attacker");
+		GameObject predator = Host.Find("Predator");
+		HealthManager health = Player.GetComponent<HealthManager>();
+		SquidMove move = Player.GetComponent<SquidMove>();
+		Action<GameObject> hit = by => Player.BroadcastMessage("Damage", new HealthManager.DamageInfo(by, 1f, false));
+
+		// A hit, then a touch while still immune: the squid bounces off and takes the finger again.
+		hit(attacker);
+		Assert.True(WaitFor(() => move.SquidMode == SquidMove.Mode.IDLE, 3f));
+		hit(predator);
+		Assert.Equal(SquidMove.Mode.IGNOREINPUT, move.SquidMode);
+		Assert.True(WaitFor(() => move.SquidMode == SquidMove.Mode.IDLE, 1f));
+		Assert.True(WaitFor(() => health.RecoveryTimer == null, 3f));
+
+		// The next hit plays out, however the other creature touches it meanwhile.
+		hit(attacker);
+		Assert.Equal(SquidMove.Mode.DAMAGE, move.SquidMode);
+		hit(predator);
+		Assert.Equal(SquidMove.Mode.DAMAGE, move.SquidMode);
+		Assert.Equal(HealthManager.StartingHP - 2f, health.CurrentHP);
+	}
 }

@@ -146,6 +146,25 @@ public class SquidControlTests : GameTest
 	}
 
 	[Fact]
+	public void ResetOnSwimmingDoesNotHoldOffATrailThatDrawsNothing()
+	{
+		StartLevel(1, 1);
+		GameObject timed = Host.Find("Squid/Timed Trail");
+		TrailRenderer trail = timed.GetComponent<TrailRenderer>();
+		// Once its sequence is over the trail draws nothing (a lifetime of 0), and a reset keeps it off for no time.
+		Assert.True(Until(() => trail.time == 0f, 3f));
+		timed.AddComponent<TrailRendererDisabler>().Disablers.Add(new TrailRendererDisabler.Disabler
+		{
+			Type = TrailRendererDisabler.DisableType.Reset,
+			Start = "StartSwim",
+		});
+		Run("touch 1000 384", "frames 15", "lift");
+		Seconds(3f);
+		Assert.Equal(SquidMove.Mode.IDLE, Squid.GetComponent<SquidMove>().SquidMode);
+		Assert.True(trail.enabled);
+	}
+
+	[Fact]
 	public void SwipeDashesOnlyOnceDashIsLearned()
 	{
 		StartLevel(1, 1);
@@ -227,6 +246,18 @@ public class SquidControlTests : GameTest
 		Assert.Equal(before.y, after.y, 2);
 		Seconds(1f);
 		Assert.True(Mathf.Abs(Mathf.DeltaAngle(Facing, -90f)) < 1f);
+	}
+
+	[Fact]
+	public void SwimmingIntoTheCurrentAngersTheSquidAndTurningWithItShocksIt()
+	{
+		StartLevel(1, 1);
+		Animation animation = Squid.GetComponent<Animation>();
+
+		// Into the current's middle (10, 8), against its push to the right, then turned back along it.
+		Assert.True(SwimTo(new Vector3(9f, 8f, 0f), 5f, 1f));
+		Assert.True(Until(() => animation.IsPlaying("squid_faceAngry_anm"), 1.5f, () => Run(TouchAt(Squid.transform.position + Vector3.left * 8f))));
+		Assert.True(Until(() => animation.IsPlaying("squid_faceShocked_anm"), 1.5f, () => Run(TouchAt(Squid.transform.position + Vector3.right * 8f))));
 	}
 
 	[Fact]
