@@ -86,9 +86,8 @@ public class Inker : MonoBehaviour
 		if(! FunGame.chase.IsPredatorCurrentlyInked) {
 			if(Time.time > m_inkTime + INK_WATCH_TIME  && Time.time >= m_inkTime + INK_WATCH_TIME) {
 				Camera.main.GetComponent<LookAtTarget> ().ExitFeatureMode ();
-				// Moving the ink time into the past keeps the camera exit from repeating, while
-				// staying non-negative.
-				m_inkTime = m_inkTime - 1;
+				// A negative ink time keeps the camera exit from repeating until the next ink.
+				m_inkTime = -1;
 			}
 		}
 

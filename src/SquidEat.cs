@@ -249,7 +249,7 @@ public class SquidEat : MonoBehaviour, INeedsImmobilization {
 		
 		// The sign of the angle between the food direction and the travel direction picks the arm.
 		// Negative uses the left tentacle, zero or positive the right.
-		float diff = Mathf.DeltaAngle( edibleAngle, velocityAngle );
+		float diff = Mathf.DeltaAngle( edibleAngle * Mathf.Rad2Deg, velocityAngle * Mathf.Rad2Deg );
 		
 		if(diff < 0)
         {

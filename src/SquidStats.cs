@@ -317,12 +317,11 @@ public class SquidStats : MonoBehaviour, Squid.Creature.IStats
             {
                 nis.OnComplete += delegate(Nis n)
                 {
-                    introPlaying = false;
-
                     // The counter is shared by all the handlers, so only the last one to complete
-                    // fires the intro.
+                    // ends the intro and fires it.
                     if (--waitingForNises <= 0)
                     {
+                        introPlaying = false;
                         TriggerLevelIntroEvent();
                     }
                 };
