@@ -122,7 +122,9 @@ public class CreatureTests : GameTest
 		Spawner spawns = spawner.GetComponent<Spawner>();
 		spawns.MinRadius = spawns.MaxRadius;
 		spawns.Count = 30;
-		Assert.True(System.Threading.Tasks.Task.Run(() => spawns.Spawn()).Wait(5000));
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		spawns.Spawn();
+		Assert.True(clock.Elapsed.TotalSeconds < 5);
 		Assert.Equal(33, spawner.GetComponentsInChildren<FishStats>().Length);
 		Assert.All(spawner.GetComponentsInChildren<FishStats>().Skip(3), f => Assert.Equal(1.5f,
 			Mathf.Max(Mathf.Abs(f.transform.position.x - spawner.position.x), Mathf.Abs(f.transform.position.y - spawner.position.y)), 3));
