@@ -151,6 +151,14 @@ public class ItemTests : GameTest
 		Assert.Equal(score + 2 * WorldInfo.DEFEAT_PREDATOR_SCORE, WorldInfo.instance.currScore);
 	}
 
+	/// <summary>Inks as a player does: a double tap on the squid.</summary>
+	static void InkByDoubleTap()
+	{
+		Vector3 tap = Camera.main.WorldToScreenPoint(Squid.transform.position);
+		string touch = string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0}", tap.x, tap.y);
+		Run(touch, "frames 1", "lift", "frames 1", touch, "frames 1", "lift", "frames 1");
+	}
+
 	[Fact]
 	public void InkWakesTheTorpedoRayWhichFollowsItShocksTheDarkAreaOpenAndLeaves()
 	{
@@ -162,10 +170,7 @@ public class ItemTests : GameTest
 		Assert.Equal(Items.RayPosition, ray.transform.position);
 		int score = WorldInfo.instance.currScore;
 
-		// A double tap on the squid inks.
-		Vector3 tap = Camera.main.WorldToScreenPoint(Squid.transform.position);
-		string touch = string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0}", tap.x, tap.y);
-		Run(touch, "frames 1", "lift", "frames 1", touch, "frames 1", "lift", "frames 1");
+		InkByDoubleTap();
 		Seconds(5f);
 		Assert.False(Host.Find("Dark Area").GetComponent<Collider>().enabled);
 		Assert.False(Host.Find("Dark Area/Murk").GetComponent<ParticleSystem>().isPlaying);
@@ -186,9 +191,7 @@ public class ItemTests : GameTest
 		SwimTo(Items.RayPosition - new Vector3(4f, 0f, 0f), 10f);
 		Seconds(2f);
 
-		Vector3 tap = Camera.main.WorldToScreenPoint(Squid.transform.position);
-		string touch = string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0}", tap.x, tap.y);
-		Run(touch, "frames 1", "lift", "frames 1", touch, "frames 1", "lift", "frames 1");
+		InkByDoubleTap();
 		Seconds(5f);
 		Assert.True(ray.transform.position.x < Items.RayPosition.x - 1f);
 		Seconds(20f);
