@@ -204,13 +204,7 @@ public class TorpedoRay : MonoBehaviour {
 		}
 		
 		if(reset) {
-			// Switching the trigger off for one frame and back makes OnTriggerEnter fire again for
-			// ink still inside it.
-			collider.enabled = false;
-			
 			//idle
-			yield return new WaitForEndOfFrame();
-			collider.enabled = true;
 			mySwimState = SwimState.Idle;
 			myAnim.CrossFade("idle");
 			
@@ -222,6 +216,11 @@ public class TorpedoRay : MonoBehaviour {
 			yield return new WaitForSeconds(1.5f);
 			// Pauses 1.5 s after settling before new ink is followed.
 			blockInkFollow = false;
+			// Switching the trigger off for one frame and back makes OnTriggerEnter fire again for
+			// ink still inside it.
+			collider.enabled = false;
+			yield return new WaitForEndOfFrame();
+			collider.enabled = true;
 		}
 	}
 	

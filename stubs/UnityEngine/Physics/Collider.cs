@@ -10,7 +10,16 @@ namespace UnityEngine
 		public bool enabled
 		{
 			get { return m_enabled; }
-			set { m_enabled = value; }
+			set
+			{
+				// Enabled again, the collider enters the physics scene anew: its triggers fire
+				// OnTriggerEnter once more, even when it was off within one frame.
+				if (value && !m_enabled)
+				{
+					Physics.EngineForget(this);
+				}
+				m_enabled = value;
+			}
 		}
 
 		/// <summary>

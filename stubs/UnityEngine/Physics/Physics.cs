@@ -247,6 +247,22 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>
+		/// Forgets the collider's trigger pairs, with no exit sent.
+		/// </summary>
+		internal static void EngineForget(Collider collider)
+		{
+			Dictionary<long, Collider[]> kept = new Dictionary<long, Collider[]>();
+			foreach (KeyValuePair<long, Collider[]> pair in s_pairs)
+			{
+				if ((object)pair.Value[0] != collider && (object)pair.Value[1] != collider)
+				{
+					kept.Add(pair.Key, pair.Value);
+				}
+			}
+			s_pairs = kept;
+		}
+
 		private static long PairKey(Collider x, Collider y)
 		{
 			long a = (uint)x.GetInstanceID();
