@@ -1471,8 +1471,8 @@ private void _PredatorSwimTowards(Vector3 targetPos, Vector3 targetVelocity, Pre
     float targetOffsetProjectedOnAttack = Vector.TwoDMagnitude(attackJointProjected - targetPos);
     float squidAngle = Vector3.Angle(squidMove.Velocity, -fishMidJointToPrey);
 
-    // facingAngleRatio is 1 when the squid moves within 60 degrees toward the predator and 0 past
-    // 120 degrees. For example, at 90 degrees it is (120-90)/(120-60) = 0.5.
+    // facingAngleRatio is 1 when the squid moves within 60 degrees of straight away from the
+    // predator and 0 past 120 degrees. For example, at 90 degrees it is (120-90)/(120-60) = 0.5.
     float facingAngleRatio = Mathf.Clamp01(((PREDATOR_ANGLETOTARGETMOVEMENT_MAX - squidAngle)) / (PREDATOR_ANGLETOTARGETMOVEMENT_MAX - PREDATOR_ANGLETOTARGETMOVEMENT_MIN));
     // distanceRatio is 0 at HostileShortDist or closer and 1 at HostileLongDist or farther. With
     // the defaults 3 and 6, a distance of 4.5 gives 0.5. Setting both distances equal divides by
@@ -1501,8 +1501,8 @@ private void _PredatorSwimTowards(Vector3 targetPos, Vector3 targetVelocity, Pre
             fish.MouthState = MouthState.Normal;
         } else {
             const float mouthTestPaddingFactor = 3f;
-            // The padding grows as the squid faces away: 1x at facingAngleRatio 1 and 3x at 0.
-            // This makes the mouth open and snap earlier against a fleeing squid.
+            // The padding grows as the squid turns toward the predator: 1x at facingAngleRatio 1 and
+            // 3x at 0. This makes the mouth open and snap earlier against an oncoming squid.
             float paddingRatio = 1 + (mouthTestPaddingFactor - 1) * (1 - facingAngleRatio);
             float paddedMouthSnapDist = HostileMouthSnapDist * paddingRatio;
             float paddedMouthOpenDist = HostileMouthOpenDist * paddingRatio;

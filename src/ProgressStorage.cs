@@ -182,9 +182,6 @@ public class ProgressStorage
 	
 	public void DEBUG_DumpStorage()
 	{
-		// This clears the in-memory table, so any unsaved star progress is lost.
-		m_worldStars = new Hashtable();
-
 		for( int world = 0; world < MAX_WORLDS; ++world )
 		{
 			for( int level = 0; level < MAX_LEVELS_PER_WORLD; ++level )

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using FenvaVel;
 using FenvaVel.Unity;
 using static FenvaVel.Unity.FacialAnimation;
@@ -15,7 +16,7 @@ public class SquidEmotionTrigger : MonoBehaviour {
     public MindsetSavedAsString Mindset = new MindsetSavedAsString();
     public NullableFloat Time = new NullableFloat(5);
 
-    private EmotionHandle handle;
+    private readonly Dictionary<SquidEmotionController, EmotionHandle> handles = new Dictionary<SquidEmotionController, EmotionHandle>();
 
     private void Reset() {
         Mindset.Value = Squid.FacialAnimation.Mindset.Neutral;
@@ -32,9 +33,8 @@ public class SquidEmotionTrigger : MonoBehaviour {
         SquidEmotionController controller = collider.GetComponent<SquidEmotionController>();
         if(controller != null) {
             if(Mindset.Value != null) {
-                // Only one handle is stored, so a second controller entering overwrites the first
-                // one's handle.
-                handle = controller.Trigger(Mindset.Value.Value, Time);
+                // Each controller inside keeps its own handle.
+                handles[controller] = controller.Trigger(Mindset.Value.Value, Time);
             }
         }
     }
@@ -42,10 +42,12 @@ public class SquidEmotionTrigger : MonoBehaviour {
     private void OnTriggerExit(Collider collider) {
         SquidEmotionController controller = collider.GetComponent<SquidEmotionController>();
         if(controller != null) {
+            EmotionHandle handle;
+            handles.TryGetValue(controller, out handle);
             Debug.Assert(handle != null, "SquidEmotionController is exiting trigger with no emotion handle!");
             if(handle != null) {
                 controller.Release(handle);
-                handle = null;
+                handles.Remove(controller);
             }
         }
     }

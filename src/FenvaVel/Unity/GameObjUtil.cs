@@ -770,11 +770,15 @@ namespace FenvaVel.Unity
                         else
                         {
                             // Reading the component can add a Monitored to the key's object when
-                            // none is there yet.
+                            // none is there yet; a disabled one there gives null.
                             monitored = key.GetComponent<Monitored>();
                             if (monitored == null)
                             {
                                 monitored = key.gameObject.AddComponent<Monitored>();
+                            }
+                            else if (enabledProperty != null && !(bool)enabledProperty.GetValue(monitored, null))
+                            {
+                                monitored = null;
                             }
                         }
                     }
