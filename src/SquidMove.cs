@@ -155,8 +155,7 @@ public class SquidMove : MonoBehaviour, Squid.Nis.INeedsImmobilization {
         PredatorDetectedColor = Color.red;
         MinSpeedForSwimAnim = 2;
         InactiveIdleTimeMin = 7;
-        // Sets the maximum to 12, the same value as the field default.
-        InactiveIdleTimeMax = HYPNO_DRAG_VELOCITY;
+        InactiveIdleTimeMax = 12;
         StationaryUprightTime = 0.25f;
         IgnoreInputTime = 0.5f;
         IntoGateResetTime = 0.75f;
@@ -571,7 +570,7 @@ public class SquidMove : MonoBehaviour, Squid.Nis.INeedsImmobilization {
             if (prevClick != null && click.Time - prevClick.Time < DOUBLE_CLICK_TIME) {
                 // The second click must land within a tenth of the screen width of the first; on a
                 // 1000 px wide screen that is 100 px.
-                if ((click.Pos - prevClick.Pos).sqrMagnitude < (Screen.width / CloseToTrapSneakyDist * Screen.width / CloseToTrapSneakyDist) &&
+                if ((click.Pos - prevClick.Pos).sqrMagnitude < (Screen.width / 10.0f * Screen.width / 10.0f) &&
                         (featureManager == null || featureManager.IsAllowed(Squid.Gameplay.Feature.Inking))) {
                     // Debounces against the stored ink time, so a triple click inks only once
                     // within 0.5 s.
