@@ -517,7 +517,7 @@ public class Attacking : MonoBehaviour, Squid.Creature.IStats, Squid.Nis.INeedsI
 		// use attack-specific outro animation?
 		if(animHelper != null && attack != null)
 		{
-			Debug.Log(Squid.Channel.Attacking, (Debug.Level)2, () => "AttackIn (" + name + ") completed; starting AttackOut (" + attack.OutAnim + ").");
+			Debug.Log(Squid.Channel.Attacking, Debug.Level.Everything, () => "AttackIn (" + name + ") completed; starting AttackOut (" + attack.OutAnim + ").");
 			animHelper.SetAnim(attack.OutAnim, AnimUtil.WrapMode.Once, new AnimHelper.AnimParams [] {
 				new AnimHelper.AnimParams.Callback(AttackOutComplete),
 			});
