@@ -11,13 +11,13 @@ public class ForceBall : MonoBehaviour, IForce{
 	float preWarmTimer;
 	MeshRenderer toggleMeshRenderer;
 	Collider toggleCollider;
-	static int layer = 0;
+	static int layerMask = 0;
 	bool on = true;
 	ForceballResponder forceBallResponder;
 
 	private void Awake() {
 		// bitmask for CheckSphere; static, so each Awake rewrites it for every ball
-		layer = 1 << LayerMask.NameToLayer("Squid");
+		layerMask = 1 << LayerMask.NameToLayer("Squid");
 		toggleMeshRenderer = GameObjUtil.GetUniqueComponentInChildren<MeshRenderer> (this.gameObject);
 		toggleCollider = GameObjUtil.GetUniqueComponentInChildren<Collider> (this.gameObject);
 		// FunGame.player must exist before this Awake runs
@@ -56,7 +56,7 @@ public class ForceBall : MonoBehaviour, IForce{
 						toggleMeshRenderer.enabled = true;
 						toggleCollider.enabled = true;
 						//if we are in range, add this ball to the squid responder list
-						if(Physics.CheckSphere(transform.position, transform.localScale.x*0.5f, layer)){
+						if(Physics.CheckSphere(transform.position, transform.localScale.x*0.5f, layerMask)){
 							FenvaVel.Debug.Log(Squid.Channel.ForceBalls, transform.localScale.ToString());
 							forceBallResponder.AddInfluence(this);
 						}
@@ -77,8 +77,7 @@ public class ForceBall : MonoBehaviour, IForce{
 	public float GetInfluence(Vector3 point){
 		Vector3 dif = point - transform.position;
 		float dist = dif.sqrMagnitude;
-		float mx = 0.5f * transform.localScale.x;
-		float maximum = mx;
+		float maximum = 0.5f * transform.localScale.x;
 		// compares squared lengths so points outside the sphere return before the square root; the
 		// radius is half of localScale.x
 		if(dist > maximum*maximum){
@@ -88,8 +87,7 @@ public class ForceBall : MonoBehaviour, IForce{
 		// point 1 away gives cos(pi/4) ≈ 0.707
 		float dot = (point- transform.position).magnitude / maximum;
 		float angle = dot * Mathf.PI * 0.5f;
-		float retVal = Mathf.Cos(angle);
-		return retVal;
+		return Mathf.Cos(angle);
 	}	
 
 	/// <summary>

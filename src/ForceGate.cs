@@ -71,11 +71,11 @@ public class ForceGate : MonoBehaviour, IForce
 		// Influence is radial about the gate's centre with radius half the x scale. While closed
 		// the radius is 10% larger.
 		float distanceSquared = (point - transform.position).sqrMagnitude;
-		float zOfSensors = 0.5f * transform.localScale.x;
-		float range = zOfSensors;
+		float radius = 0.5f * transform.localScale.x;
+		float range = radius;
 		if (!m_squidBigEnough)
         {
-            range = zOfSensors * 1.1f;
+            range = radius * 1.1f;
         }
 
         if (distanceSquared > range * range)
@@ -85,7 +85,7 @@ public class ForceGate : MonoBehaviour, IForce
 
         // Maps distance onto 0..π/2, so cos falls from 1 at the centre to 0 at the edge. Example:
         // range 1 and distance 0.5 give π/4, about 0.71.
-        float radians = (point - transform.position).magnitude / range * (float)Math.PI / 2.0f;
+        float radians = (point - transform.position).magnitude / range * Mathf.PI / 2.0f;
         // While closed, influence is a full 1 wherever radians < 1, i.e. distance below about 64%
         // of range (2/π).
         if (!m_squidBigEnough && radians < 1.0f)
