@@ -23,14 +23,14 @@ public class BioGlowTracker : MonoBehaviour {
     if (appearance.Get() != null) {
       // The flag still changes even when no Appearance is found, so IsBioGlow can differ from what
       // is shown.
-      appearance.Get().BioIntensity = (HT.NullableFloat)(float?)0f;
+      appearance.Get().BioIntensity = 0f;
     }
   }
   
   public void SetBioGlow(float BioIntensity) {
     m_isBioGlow = true;
     if (appearance.Get() != null) {
-      appearance.Get().BioIntensity = (HT.NullableFloat)(float?)BioIntensity;
+      appearance.Get().BioIntensity = BioIntensity;
     }
   }
 

@@ -94,7 +94,7 @@ public class Inker : MonoBehaviour
 		if(m_squirtsLeft > 0 && m_inkReservoir > 0f && Time.time > m_nextInkTime) {
 			m_squirtsLeft--;
 			m_nextInkTime = Time.time + INK_TIME_GAP;
-			GameObject inkball = Instantiate(inkType, transform.position, new Quaternion(0,0,0,1)) as GameObject;
+			GameObject inkball = Instantiate(inkType, transform.position, Quaternion.identity) as GameObject;
 			inkball.rigidbody.velocity = transform.rotation * new Vector3(0.0f, SQUIRT_VELOCITY, 0.0f);
 		}
 

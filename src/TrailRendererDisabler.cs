@@ -43,8 +43,7 @@ public class TrailRendererDisabler : MonoBehaviour
                     // Reset keeps the trail off for one trail lifetime after Start. For example, a
                     // trail time of 0.5 keeps it off for 0.5 s.
                     case DisableType.Reset:
-                        float? timer1 = this.timer;
-                        if(timer1 != null)
+                        if(this.timer != null)
                         {
                             this.timer -= deltaTime;
                             if(this.timer <= 0)

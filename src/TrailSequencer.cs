@@ -83,7 +83,7 @@ public class TrailSequencer : MonoBehaviour
 				}
 
 				if (DurationFrames > 0)
-					durationTime = (float)(DurationFrames) * TrailSequencer.FrameRate;
+					durationTime = DurationFrames * TrailSequencer.FrameRate;
 			}
 		}
 
@@ -133,7 +133,7 @@ public class TrailSequencer : MonoBehaviour
 	public void StartEffect(float startTime)
 	{
 		durationTime = -1f;
-		this.startTime = (float)(StartFrame) * TrailSequencer.FrameRate;
+		this.startTime = StartFrame * TrailSequencer.FrameRate;
 		// Any nonzero argument hides the current trail at once. The delay itself always comes from
 		// StartFrame.
 		if( 0f != startTime )
