@@ -47,11 +47,11 @@ namespace Squid {
             if( Physics.Raycast( origin, toLocation, out raycastHit, toLocation.magnitude + bufferDist, (int)Squid.World.Layer.Mask ) ) {
                 DropSphere( testLocation, new Color( 0.5f, 0, 0 ) );
 
-                Vector3 origPointLiterallWiseGuy = origin - raycastHit.point;
+                Vector3 hitToOrigin = origin - raycastHit.point;
                 // On a hit, the candidate is pulled back from the hit point toward origin by a
                 // vector derived from bufferDist. It is then rejected if any collider overlaps a
                 // sphere of that radius.
-                testLocation = FenvaVel.Unity.Math.Vector.Scale( origPointLiterallWiseGuy, bufferDist ) + raycastHit.point;
+                testLocation = FenvaVel.Unity.Math.Vector.Scale( hitToOrigin, bufferDist ) + raycastHit.point;
                 result = !Physics.CheckSphere( testLocation, bufferDist );
 
                 DropSphere( testLocation, new Color( 0, 0.5f, 0 ) );
