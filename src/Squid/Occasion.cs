@@ -1,13 +1,10 @@
-using System;
-
-namespace Squid
-{
-    namespace Loading
-    {
-        /// <summary>
-        /// Values are distinct bits so occasions combine; In plus Out gives 0x3.
-        /// </summary>
-        [Flags]
-        public enum Occasion { In = 0x1, Out = 0x2, Over = 0x4 }
-    }
-}
+namespace Squid {
+    /// <summary>Tags to mark during evolution.</summary>
+    [System.Flags] public enum Occasion { 
+        /// <summary>Where would the squid currently stand in the food chain?</summary>
+        LowerGrade = 1 << 0,
+        
+        /// <summary>Where would the squid soon stand in the food chain?</summary>
+        UpperGrade = 1 << 1 
+    }    
+}  // namespace Squid
