@@ -308,7 +308,7 @@ namespace FenvaVel.Unity
 		/// </summary>
 		public static float? StopLayer(Animation animation, int layer, float stopTime)
 		{
-			float? maxWeight = null;
+			float? timeToStop = null;
 			if (animation != null)
 			{
 				// A stopTime of zero or less gives a full-weight step, stopping the layer in one
@@ -328,9 +328,9 @@ namespace FenvaVel.Unity
 								// Find time to end of anim if still playing so we know when all layers
 								// are done and it's safe to set any AnimCallbacks for playing anims.
 
-								if ((maxWeight == null) || ((state.weight * stopTime) > (float)maxWeight))
+								if ((timeToStop == null) || ((state.weight * stopTime) > (float)timeToStop))
 								{
-									maxWeight = state.weight * stopTime;
+									timeToStop = state.weight * stopTime;
 								}
 
 								state.weight -= fadeAmount;
@@ -339,9 +339,9 @@ namespace FenvaVel.Unity
 							{
 								// A state that finishes fading reports 0, so a layer that stopped
 								// this call returns 0 rather than null.
-								if (maxWeight == null)
+								if (timeToStop == null)
 								{
-									maxWeight = 0.0f;
+									timeToStop = 0.0f;
 								}
 
 								state.enabled = false;
@@ -358,7 +358,7 @@ namespace FenvaVel.Unity
 
 			// Null means no enabled state was on the layer, or the component was null; otherwise
 			// the largest weight times stopTime among states still fading.
-			return maxWeight;
+			return timeToStop;
 		}
 
 		/// <summary>
