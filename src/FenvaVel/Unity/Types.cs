@@ -278,7 +278,7 @@ namespace FenvaVel.Unity
 			public static NullableInt operator *(NullableInt ni, int val)
 			{
 				// An empty operand gives an empty result. Example: 3 * 4 gives NullableInt(12).
-				return new NullableInt((ni.HasValue && ni.Value != null) ? (ni.Value * val) : (System.Nullable<int>)null);
+				return new NullableInt(ni.HasValue ? (ni.Value * val) : (System.Nullable<int>)null);
 			}
 		}
 
@@ -314,7 +314,7 @@ namespace FenvaVel.Unity
 
 			public static NullableFloat operator *(NullableFloat nf, float val)
 			{
-				return new NullableFloat((nf.HasValue && nf.Value != null) ? (nf.Value * val) : (System.Nullable<float>)null);
+				return new NullableFloat(nf.HasValue ? (nf.Value * val) : (System.Nullable<float>)null);
 			}
 		}
 
