@@ -315,8 +315,7 @@ namespace FenvaVel.Unity
             // returned, parent before descendants.
             foreach (Transform child in root.transform)
             {
-                Transform[] foundChild = FindChildrenInTree(child.gameObject, childName);
-                childrenFound.AddRange(foundChild);
+                childrenFound.AddRange(FindChildrenInTree(child.gameObject, childName));
             }
 
             return childrenFound.ToArray();
