@@ -67,8 +67,7 @@ namespace FenvaVel.Unity.Math
                 // t is a fraction of the horizontal distance, not of the arc length.
                 var relX = t * relEnd.magnitude;
                 float relY = a * relX * relX + b * relX;
-                var rel = new Vector2(relX, relY);
-                return start + rel.x * relEnd.normalized + rel.y * Vector3.up;
+                return start + relX * relEnd.normalized + relY * Vector3.up;
             }
         }
     }
