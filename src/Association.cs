@@ -48,7 +48,6 @@ public abstract class Association : MonoBehaviour
     protected virtual void OnEnable()
     {
         // Application must be playing, since update/lateupdate will not fire in editor/etc...
-        const bool kSuccessfulAdd = true;
         // Only tracked while playing. Edit-mode enables are ignored, so each add is matched by the
         // guarded remove in OnDisable.
         if (Application.isPlaying)
@@ -62,7 +61,7 @@ public abstract class Association : MonoBehaviour
             }
 
             bool success = sAssociations[associationType].Add(this);
-            Debug.Assert(success == kSuccessfulAdd, "Failed to add '" + this.name +
+            Debug.Assert(success, "Failed to add '" + this.name +
                 "' to the set of '" + associationType.Name + "': already present!");
         }
     }
@@ -70,7 +69,6 @@ public abstract class Association : MonoBehaviour
     protected virtual void OnDisable()
     {
         // Application must be playing, since update/lateupdate will not fire in editor/etc...
-        const bool kSuccessfulRemove = true;
         if (Application.isPlaying)
         {
             Type associationType = this.GetType();
@@ -86,7 +84,7 @@ public abstract class Association : MonoBehaviour
             else
             {
                 bool success = sAssociations[associationType].Remove(this);
-                Debug.Assert(success == kSuccessfulRemove, "Failed to remove '" + this.name + "' from"+
+                Debug.Assert(success, "Failed to remove '" + this.name + "' from"+
                     " the set of '" + associationType.Name + "': not present!");
             }
         }

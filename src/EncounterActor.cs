@@ -11,12 +11,7 @@ public class EncounterActor : MonoBehaviour {
     /// </summary>
     public virtual bool IsActive {
         get {
-            bool isActive = false;
-            isActive = renderers.Count(r => {
-                bool active = true;
-                return r.isVisible && r.enabled && r.gameObject.active == active;
-            }) > 0;
-            return isActive;
+            return renderers.Count(r => r.isVisible && r.enabled && r.gameObject.active) > 0;
         }
     }
 

@@ -238,7 +238,6 @@ public class EncounterSpawner : MonoBehaviour
 
 	void Update()
 	{
-		bool TRUE = true;
 		switch( this.Mode )
 		{
 		case SpawnerMode.Initializing:
@@ -272,7 +271,7 @@ public class EncounterSpawner : MonoBehaviour
 					{
 						bool succeeded = snapshot != null ? snapshot.Track( actor ) : false;
 						Debug.Assert( snapshot != null, delegate { return "No snapshot to track ready actor '" + actor.name + "'!"; } );
-						Debug.Assert( snapshot == null || succeeded == TRUE, delegate { return "Failed to track '" + actor.name + "' in snapshot!"; } );
+						Debug.Assert( snapshot == null || succeeded, delegate { return "Failed to track '" + actor.name + "' in snapshot!"; } );
 
 						if ( succeeded )
 						{

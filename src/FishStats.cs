@@ -1939,11 +1939,10 @@ private void OnDrawGizmosSelected()
 
 private void OnDrawGizmosDetectPrey()
 {
-	const bool detectedOnRadii = true;
 	if (IsPredator && (!Application.isPlaying || (HasGrade && PredatorEmergeForDetectedPrey))) {
 		// In edit mode both halves are drawn. In play mode only the set that currently applies is
 		// drawn.
-		bool drawFirstHalf = (!Application.isPlaying || IsAtReturnPos == detectedOnRadii);
+		bool drawFirstHalf = (!Application.isPlaying || IsAtReturnPos);
 		bool drawSecondHalf = (!Application.isPlaying || !IsAtReturnPos);
 		float? drawRadius1 = null;
 		float? drawRadius2 = null;

@@ -35,8 +35,7 @@ public class HypnoOrganizer : MonoBehaviour {
     }
 
     public void RemoveHypnoResponder(MonoBehaviour responder) {
-        bool exists = true;
-        FenvaVel.Debug.Assert(locations.ContainsKey(responder) == exists, delegate() {
+        FenvaVel.Debug.Assert(locations.ContainsKey(responder), delegate() {
             return "Responder '" + responder.name + "' is not registered to HypnoOrganizer '" + name + "'!";
         });
         locations.Remove(responder);
@@ -170,7 +169,6 @@ public class HypnoOrganizer : MonoBehaviour {
     /// MaxSearchDepth passes.
     /// </summary>
     private float FindHypnoHeading(MonoBehaviour responder, float hypnoDist) {
-        bool go = true;
         float currentHeading = Angle.Deg.GetXYHeading(transform.position, responder.transform.position);
         float[] usedHeadings = locations.Values.Select(location => Angle.Deg.GetXYHeading(transform.position, location)).ToArray();
         float? heading = null;
@@ -213,7 +211,7 @@ public class HypnoOrganizer : MonoBehaviour {
                 }
             }
         }
-        Debug.Assert(heading.HasValue == go, "Failed to find valid heading based on current '" + currentHeading + "' and used '" + string.Join(",", Array.ConvertAll(usedHeadings, h => h.ToString())) + "'!");
+        Debug.Assert(heading.HasValue, "Failed to find valid heading based on current '" + currentHeading + "' and used '" + string.Join(",", Array.ConvertAll(usedHeadings, h => h.ToString())) + "'!");
         Debug.Log(Squid.Channel.Hypno, delegate() {
             return string.Format("Found heading {0} from current heading {1}.", heading ?? currentHeading, currentHeading);
         });

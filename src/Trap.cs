@@ -60,7 +60,6 @@ public class Trap : Association
 	
 	void Update()
 	{
-		bool on = true;
 		bool duringFlood = false;
 		
 		// While a creature is held the trap goes dark, unless AlsoWhenTrapped is set.
@@ -73,8 +72,7 @@ public class Trap : Association
 				break;
 
 			case TrapEffectDuration.OnlyWhenChasing:
-				duringFlood = FunGame.chase.IsPredatorChasing == on;
-				// on is still true here, so this holds only while the predator is chasing.
+				duringFlood = FunGame.chase.IsPredatorChasing;
 				break;
 
 			default:

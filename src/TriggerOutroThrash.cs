@@ -13,6 +13,6 @@ public class TriggerOutroThrash : MonoBehaviour {
 		alreadyTriggered = true;
 		var music = FenvaVel.Unity.GameObjUtil.GetComponent<MusicMan>("Music");
 		
-		var musicHandle = music.PlayMusic("outroThrash", false, int.MaxValue);
+		music.PlayMusic("outroThrash", false, int.MaxValue);
 	}
 }
