@@ -212,7 +212,7 @@ public class EncounterSpawner : MonoBehaviour
 		
 		Collider collider = gameObject.GetComponent<Collider>();
 		// The spawner's collider is made a trigger so enter and exit events fire.
-		if( (bool)collider )
+		if( collider )
 		{
 			collider.isTrigger = true;
 		}

@@ -149,7 +149,7 @@ public class FishStats : Spawnable, Squid.Creature.IStats, INeedsImmobilization
         }
         set {
             if (fishAppearance != null && fishAppearance.Appearance != null) {
-                fishAppearance.Appearance.FogIntensity = (NullableFloat)value;
+                fishAppearance.Appearance.FogIntensity = value;
             }
         }
     }
@@ -626,7 +626,7 @@ private void Start()
     if (IsHostile && healthManager != null) healthManager.OnDeathReset += OnSquidDeath;
     if (fishAppearance != null && fishAppearance.Appearance != null) {
         fishAppearance.Appearance.HypnoGlow.Reset();
-        fishAppearance.Appearance.HideIntensity = (NullableFloat)1f;
+        fishAppearance.Appearance.HideIntensity = 1f;
     }
     homePos = transform.position;
     if (fish != null) {
@@ -1170,11 +1170,11 @@ private bool _Enter(Mode mode)
             break;
         case Mode.OBSERVE:
             if (fish != null) fish.LookAt = null;
-            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = (NullableFloat)1f;
+            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = 1f;
             break;
         case Mode.EMERGE:
             if (fish != null) fish.LookAt = null;
-            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = (NullableFloat)1f;
+            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = 1f;
             // EMERGE keeps its chase-prep direction when moving into CHASE so the attack offset
             // carries over.
             if (mode != Mode.CHASE) hostileChasePrepDirection = null;
@@ -1187,7 +1187,7 @@ private bool _Enter(Mode mode)
             predatorData = null;
             predatorSnapPos = null;
             predatorSquidSpeed = null;
-            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = (NullableFloat)1f;
+            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = 1f;
             if (fish != null) {
                 fish.MouthState = Squid.Creature.MouthState.Normal;
                 // The look target is kept into CHASEEND so the predator keeps watching the squid
@@ -1261,14 +1261,14 @@ private bool _Enter(Mode mode)
             // A non-lurker returns to Lower grade if it was beaten or cannot see its home. This is
             // decided once, on entering RETURN.
             hostileNonLurkerReturnOnLowerGrade = hostileDefeatedInChase || !_LineOfSightToTarget(homePos);
-            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = (NullableFloat)1f;
+            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = 1f;
             break;
         case Mode.OBSERVE:
-            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = (NullableFloat)0f;
+            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = 0f;
             BroadcastMessage("Event", "StartObserve", SendMessageOptions.DontRequireReceiver);
             break;
         case Mode.EMERGE:
-            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = (NullableFloat)0f;
+            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = 0f;
             Camera.main.GetComponent<LookAtTarget>().SetFeatureMode(.25f, -30f, transform.position);
             BroadcastMessage("Event", "StartEmerge", SendMessageOptions.DontRequireReceiver);
             break;
@@ -1281,12 +1281,12 @@ private bool _Enter(Mode mode)
                 hostileChaseWaitTime = Time.time + HostileChaseWaitDelay;
                 FunGame.chase.EnterChase(gameObject);
             }
-            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = (NullableFloat)0f;
+            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = 0f;
             predatorTiring = false;
             BroadcastMessage("Event", "StartChase", SendMessageOptions.DontRequireReceiver);
             break;
         case Mode.INKED:
-            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = (NullableFloat)0f;
+            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = 0f;
             m_inkedEndTime = Time.time + INK_EFFECT_TIME;
             if (fish != null) fish.FishState = Squid.Creature.FishState.Inked;
             if (trapDamage != null && chaseMan != null && chaseMan.DamageWhenInked) {
@@ -1294,13 +1294,13 @@ private bool _Enter(Mode mode)
             }
             break;
         case Mode.CHASEEND:
-            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = (NullableFloat)0f;
+            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = 0f;
             FunGame.chase.ChaserAborts();
             break;
         case Mode.TRAPPED:
             m_trappedTimer = 0;
             if (fish != null) fish.FishState = Squid.Creature.FishState.Trapped;
-            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = (NullableFloat)0f;
+            if (fishAppearance != null && fishAppearance.Appearance != null) fishAppearance.Appearance.HideIntensity = 0f;
             if (trapDamage != null) {
                 trapDamage.SetActive(true);
             }
@@ -1610,7 +1610,7 @@ private void _PredatorSwimTowards(Vector3 targetPos, Vector3 targetVelocity, Pre
 private void _PredatorTestInstantKill(Vector3 targetPos)
 {
     Vector3 killJointPos = new Vector3(hostileKillJoint.position.x, hostileKillJoint.position.y, transform.position.z);
-    float killJointSqrDist = (killJointPos - (Vector3)targetPos).sqrMagnitude;
+    float killJointSqrDist = (killJointPos - targetPos).sqrMagnitude;
     if (killJointSqrDist < HostileInstantEatDist * HostileInstantEatDist) {
         if (fish != null) fish.MouthState = MouthState.Snap;
         FunGame.chase.PlayerCaught();
