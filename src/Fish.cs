@@ -314,13 +314,13 @@ public class Fish : Kinetic
                         case Squid.Creature.MouthState.Normal: break;
                         case Squid.Creature.MouthState.Open:
                             animHelper.SetAnim("swimMouthOpen", FenvaVel.Unity.AnimUtil.PlayMode.Start,
-                                FenvaVel.Unity.AnimUtil.WrapMode.Once, new Squid.Anim.Mixer(4, headJoint),
+                                FenvaVel.Unity.AnimUtil.WrapMode.Once, new Squid.Anim.Mixer(MouthAnimLayer, headJoint),
                                 new AnimHelper.AnimParams.CrossFade(CrossFadeMouthOpenTime));
                             BroadcastMessage("Event", "OpenJaw", SendMessageOptions.DontRequireReceiver);
                             break;
                         case Squid.Creature.MouthState.Snap:
                             animHelper.SetAnim("swimMouthSnap", FenvaVel.Unity.AnimUtil.PlayMode.Start,
-                                FenvaVel.Unity.AnimUtil.WrapMode.Once, new Squid.Anim.Mixer(4, headJoint),
+                                FenvaVel.Unity.AnimUtil.WrapMode.Once, new Squid.Anim.Mixer(MouthAnimLayer, headJoint),
                                 new AnimHelper.AnimParams.CrossFade(CrossFadeMouthSnapTime),
                                 new AnimHelper.AnimParams.Callback(
                                 (componentSnap, nameSnap, completeSnap) =>
@@ -328,7 +328,7 @@ public class Fish : Kinetic
                                     if (completeSnap == AnimCallback.Complete.Finished)
                                     {
                                         animHelper.SetAnim("swimMouthSnapOut", FenvaVel.Unity.AnimUtil.PlayMode.Start,
-                                            FenvaVel.Unity.AnimUtil.WrapMode.Once, new Squid.Anim.Mixer(4, headJoint),
+                                            FenvaVel.Unity.AnimUtil.WrapMode.Once, new Squid.Anim.Mixer(MouthAnimLayer, headJoint),
                                             new AnimHelper.AnimParams.Callback(
                                             (componentSnapOut, nameSnapOut, completeSnapOut) =>
                                             {
@@ -617,7 +617,7 @@ public class Fish : Kinetic
                     break;
 
                 case Squid.Creature.Orientation.Active:
-                    Vector3 lookVelocity = (lookAt != null) && rigidbody.velocity.sqrMagnitude < 2.75f * 2.75 ?
+                    Vector3 lookVelocity = (lookAt != null) && rigidbody.velocity.sqrMagnitude < StartSwimSpeed * StartSwimSpeed ?
                                            lookAt.position - transform.position : rigidbody.velocity;
                     lookRotation = LookInDirection(lookVelocity);
                     break;
@@ -717,7 +717,7 @@ public class Fish : Kinetic
                 // Mouth animations - closing is special in that it's an overwrite
                 // of the head jaw animation and so forth, so a simple cross fade won't work
                 if (headJoint != null && mouthState == Squid.Creature.MouthState.Normal)
-                    animHelper.StopLayer(4, CrossFadeMouthClosedTime);
+                    animHelper.StopLayer(MouthAnimLayer, CrossFadeMouthClosedTime);
             }
         }
     }

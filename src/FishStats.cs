@@ -849,7 +849,7 @@ protected override void Update()
             }
 
             // Warns only when the predator is within 3 depth units of the squid.
-            if (Mathf.Abs(transform.position.z - detectSquid.transform.position.z) < 3f && squidMove != null) squidMove.FlashWarning();
+            if (Mathf.Abs(transform.position.z - detectSquid.transform.position.z) < PREDATOR_FLASHWARNING_DEPTH && squidMove != null) squidMove.FlashWarning();
         } else {
             if (fish != null) fish.Stop(Acceleration);
         }
@@ -1371,7 +1371,7 @@ private void _PredatorSwimToChaseOffset(SquidStats detectSquid)
 
         // Within 2 units of the offset, the predator drifts in place facing the squid. Otherwise
         // it swims there in Prep mode.
-        if (posFromToy.magnitude < offset.magnitude + 2f) {
+        if (posFromToy.magnitude < offset.magnitude + PREDATOR_OFFSETDRIFT_DIST) {
             fish.LookAt = detectSquid.transform;
             fish.DriftToLocation(targetPos, null, SWIM_MIN_DIST);
             fish.MouthState = Squid.Creature.MouthState.Normal;
