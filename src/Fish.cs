@@ -482,13 +482,13 @@ public class Fish : Kinetic
     protected override void Reset()
     {
         base.Reset();
-        EnterActiveSpeed = MinTurnTime;
+        EnterActiveSpeed = 0.25f;
         ExitActiveSpeed = 0.1f;
         DegreesPerSecond = 360f;
         TurnAnims = false;
-        CrossFadeIdleTime = MinTurnTime;
+        CrossFadeIdleTime = 0.25f;
         CrossFadeSwimTime = 0.1f;
-        CrossFadeMouthOpenTime = MinTurnTime;
+        CrossFadeMouthOpenTime = 0.25f;
         CrossFadeMouthSnapTime = 0.1f;
         CrossFadeStruggleTime = 0;
         SnapToOrientation();

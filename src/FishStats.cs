@@ -928,8 +928,8 @@ protected override void Update()
     case Mode.TRAPPED:
         if (m_trap != null) {
             rigidbody.velocity = Vector3.zero;
-            // Drawn toward the trap at 3 units/s. The constant also serves as a z depth elsewhere.
-            transform.position = Vector3.MoveTowards(transform.position, m_trap.transform.position, Time.deltaTime * PREDATOR_FLASHWARNING_DEPTH);
+            // Drawn toward the trap at 3 units/s.
+            transform.position = Vector3.MoveTowards(transform.position, m_trap.transform.position, Time.deltaTime * 3f);
 
             Quaternion rotationOne = m_trap.transform.rotation;
             // Aligns to whichever of the trap's rotation or its 180 degree yaw flip is closer, so
