@@ -602,14 +602,14 @@ private void Awake() {
             };
         }
     }
-    Transform trapDamageType = transform.FindChild("TrapDamage");
-    if (trapDamageType != null) {
-        trapDamage = trapDamageType.gameObject;
+    Transform trapDamageTransform = transform.FindChild("TrapDamage");
+    if (trapDamageTransform != null) {
+        trapDamage = trapDamageTransform.gameObject;
         trapDamage.SetActive(false);
     }
-    Transform trapColliderType = transform.FindChild("TrapCollider");
-    if (trapColliderType != null) {
-        trapCollider = trapColliderType.gameObject;
+    Transform trapColliderTransform = transform.FindChild("TrapCollider");
+    if (trapColliderTransform != null) {
+        trapCollider = trapColliderTransform.gameObject;
         trapCollider.SetActive(false);
     }
     Debug.Assert(!IsHostile || trapDamage != null, "Hostile '" + name + "' does not have a TrapDamage object!");
