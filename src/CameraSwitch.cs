@@ -32,7 +32,7 @@ public class CameraSwitch : MonoBehaviour
 		if(FocusObject != null)
 		    Camera.main.GetComponent<LookAtTarget>().SetLevelCamera(Lerp, Dist, FocusObject.transform.position);
 		else
-			Camera.main.GetComponent<LookAtTarget>().SetLevelCamera(Lerp, Dist, new Vector3(0.0f,0.0f,0.0f));
+			Camera.main.GetComponent<LookAtTarget>().SetLevelCamera(Lerp, Dist, Vector3.zero);
 		
 		Camera.main.GetComponent<LookAtTarget>().SetSquidDist(Dist);
 	}

@@ -31,7 +31,7 @@ public class FunSpawner : MonoBehaviour
 			Instantiate (
 				SpawnedObject, 
 				transform.position + v3,
-				new Quaternion (0f, 0f, 0f, 1f));
+				Quaternion.identity);
 		}
 	}
 	
