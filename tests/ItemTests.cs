@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Look and mood (J9), hazards and items (J11), frenzy and reset (J12): the squid is steered to the items the
+/// Look and mood, hazards and items, frenzy and reset: the squid is steered to the items the
 /// host places above and behind its start (host/Items.cs).
 /// </summary>
 public class ItemTests : GameTest

@@ -6,8 +6,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Level select (J2), the end of a level and its results (J14), pause and dialogs (J18), the special level's key
-/// (J20) and the level's HUD, as a player reaches them from the host. Scene names follow the game's loader:
+/// Level select, the end of a level and its results, pause and dialogs, the special level's key
+/// and the level's HUD, as a player reaches them from the host. Scene names follow the game's loader:
 /// level 1-1 is w0_lvl_01, 1-2 to 1-9 are w1_lvl_01 to 08, the special level 1-10 is w1_lvl_09, 3-7 is w3_lvl_07.
 /// </summary>
 public class LevelFlowTests : GameTest

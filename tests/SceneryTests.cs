@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The level's staging (J8, J9, J11): what level 1-1 sets up as it loads, the triggers on the squid's path and the
+/// The level's staging: what level 1-1 sets up as it loads, the triggers on the squid's path and the
 /// row of zones above it (host/Scenery.cs).
 /// </summary>
 public class SceneryTests : GameTest

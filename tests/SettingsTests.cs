@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The start and title (J1), the settings (J17) and the music (J19).
+/// The start and title, the settings and the music.
 /// </summary>
 public class SettingsTests : GameTest
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Steering (J4) and ink (J5): a finger held, swiped or double tapped on the level's Gameplay Surface.
+/// Steering and ink: a finger held, swiped or double tapped on the level's Gameplay Surface.
 /// The screen is 1024 x 768 and the camera follows the squid, so (512, 384) lies on it.
 /// </summary>
 public class SquidControlTests : GameTest
