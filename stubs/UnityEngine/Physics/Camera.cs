@@ -25,7 +25,7 @@ namespace UnityEngine
 					foreach (Component component in go.AllComponents)
 					{
 						Camera camera = component as Camera;
-						if ((object)camera != null && camera != null && camera.enabled)
+						if (camera != null && camera.enabled)
 						{
 							return camera;
 						}
