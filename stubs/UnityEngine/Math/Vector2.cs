@@ -25,12 +25,12 @@ namespace UnityEngine
 			get { return MathF.Sqrt(x * x + y * y); }
 		}
 
-		/// <summary>Drops z.</summary>
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 
+		/// <summary>Drops z.</summary>
 		public static implicit operator Vector2(Vector3 v)
 		{
 			return new Vector2(v.x, v.y);
