@@ -88,7 +88,7 @@ namespace UnityEngine
 				Vector4 v = (Vector4)value;
 				return new Color(v.x, v.y, v.z, v.w);
 			}
-			return new Color(0f, 0f, 0f, 0f);
+			return Color.clear;
 		}
 
 		public void SetVector(string propertyName, Vector4 vector)
@@ -109,7 +109,7 @@ namespace UnityEngine
 				Color c = (Color)value;
 				return new Vector4(c.r, c.g, c.b, c.a);
 			}
-			return new Vector4(0f, 0f, 0f, 0f);
+			return Vector4.zero;
 		}
 
 		public void SetFloat(string propertyName, float value)
