@@ -149,8 +149,7 @@ public class AudioSettings : MonoBehaviour {
 	}
 
 	void UserSettingChanged( UserSettings.SettingLabel label, object value ) {
-		const bool yes = true;
-		Debug.Assert( label.Category.Equals("Audio") == yes, "Unexpected category in UserSettings callback '"+label.Category+"'!" );
+		Debug.Assert( label.Category.Equals("Audio"), "Unexpected category in UserSettings callback '"+label.Category+"'!" );
 		if (label.Category.Equals("Audio") ) {
 			if (label.Setting.Equals("Mute")) {
 				m_mute = music_mute = sfx_mute = (bool)value;

@@ -49,9 +49,7 @@ public class HUDFPS : MonoBehaviour
 	        // display two fractional digits (f2 format)
 	        float fps = accum/frames;
 	        
-	        string format = System.String.Format("{0:F2}",fps);
-	        
-	        myText.Text = format;
+	        myText.Text = System.String.Format("{0:F2}",fps);
 	        
 	        accumFramesForAvg += (int)fps;
 		    totalFramesToAvg++;

@@ -78,8 +78,7 @@ public static class MetaGame
 		world = Mathf.Clamp(world, 0, WORLD_COUNT);
 		level = Mathf.Clamp(level, 0, LEVELS_PER_WORLD[world]);
 
-		int num = LEVEL_INDEX_START[world] + (level - 1);
-		return num;
+		return LEVEL_INDEX_START[world] + (level - 1);
 	}
 
 	private static int CurrentLevelIndex

@@ -307,8 +307,7 @@ public class ResultsScreen : MonoBehaviour {
 
     string GetFlurryTimeValue()
     {
-        float levelTime = m_levelTime;
-        int minuteCategory = (int)System.Math.Ceiling(levelTime / 60.0f);
+        int minuteCategory = (int)System.Math.Ceiling(m_levelTime / 60.0f);
 
         if (minuteCategory <= 2)
         {

@@ -14,6 +14,6 @@ public class TriggerOutroMusic : MonoBehaviour {
 		alreadyTriggered = true;
 		var music = FenvaVel.Unity.GameObjUtil.GetComponent<MusicMan>("Music");
 		
-		var musicHandle = music.PlayMusic("introToOutro", false, int.MaxValue);
+		music.PlayMusic("introToOutro", false, int.MaxValue);
 	}
 }

@@ -24,11 +24,9 @@ public abstract class TutorialDispatcher : MonoBehaviour
 	
 	protected virtual void Awake()
 	{
-		bool TRIGGER = true;
-
 		// Ensure collider is set up correctly
 		Debug.Assert(collider != null, "No collider for TutorialTrigger '" + name + "'!");
-		Debug.Assert(collider == null || collider.isTrigger == TRIGGER, "Collider for TutorialTrigger '" + name + "' is not a trigger!");
+		Debug.Assert(collider == null || collider.isTrigger, "Collider for TutorialTrigger '" + name + "' is not a trigger!");
 
 		// The manager may be null; every later use checks for it.
 		tutorialManager = GameObjUtil.GetComponent<TutorialManager>("Gameplay");

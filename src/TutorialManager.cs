@@ -55,11 +55,10 @@ public class TutorialManager : MonoBehaviour
 	{
 		get
 		{
-			const bool DefaultValue = true;
 			return	!MetaGame.EnabledTutorials
 						||
 							(storage == null)
-								? DefaultValue
+								? true
 								: storage[lesson];
 		}
 	}

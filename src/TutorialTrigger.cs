@@ -16,16 +16,14 @@ public class TutorialTrigger : TutorialDispatcher
 
 	protected override void Awake()
 	{
-		const bool DefaultIsTrigger = true;
 		base.Awake();
 
 		Debug.Assert(collider != null, "No collider for TutorialTrigger '" + name + "'!");
-		Debug.Assert((collider == null) || (collider.isTrigger == DefaultIsTrigger), "Collider for TutorialTrigger '" + name + "' is not a trigger!");
+		Debug.Assert((collider == null) || collider.isTrigger, "Collider for TutorialTrigger '" + name + "' is not a trigger!");
 	}
 	
 	private void OnTriggerEnter(Collider collider)
 	{
-		const bool DefaultLessonExpected = true;
 		// Skills are unlocked by writing their PlayerPrefs flag on every player entry, before the
 		// lesson check, so a trigger unlocks even when its lesson is already seen.
 		if (collider.tag == "Player")
@@ -38,7 +36,7 @@ public class TutorialTrigger : TutorialDispatcher
 				PlayerPrefs.SetInt (DashiSquid.CAN_HYPNO_KEY,1);
 			// A trigger with no lesson set only asserts; the skill unlock above still takes
 			// effect.
-			Debug.Assert(Lesson.Value.HasValue == DefaultLessonExpected, "No lesson specified for TutorialTrigger '" + name + "'!");
+			Debug.Assert(Lesson.Value.HasValue, "No lesson specified for TutorialTrigger '" + name + "'!");
 			if (Lesson.Value.HasValue && (tutorialManager != null))
 				tutorialManager.Trigger(Lesson.Value.Value);
 		}
