@@ -86,7 +86,7 @@ public class AudioSettings : MonoBehaviour {
 			 sfxSlider = GameObjUtil.GetComponent<UISlider>( sliderXform );
 			if(sfxSlider != null)
 			 {
-				 (sfxSlider as AutoSpriteControlBase).AddValueChangedDelegate(new EZValueChangedDelegate(this.OnUIChanged));
+				 sfxSlider.AddValueChangedDelegate(new EZValueChangedDelegate(this.OnUIChanged));
 				 UnityEngine.Debug.Log("sfxSlider ----------------------- sfxSlider-----------");
 				 UnityEngine.Debug.Log("-----------"+PlayerPrefs.GetFloat("sfxSlider"));
 			 }
@@ -96,7 +96,7 @@ public class AudioSettings : MonoBehaviour {
 			  musicSlider = GameObjUtil.GetComponent<UISlider>( sliderXform1 );
 			 if(musicSlider != null)
 			 {
-				 (musicSlider as AutoSpriteControlBase).AddValueChangedDelegate(new EZValueChangedDelegate(this.OnUIChanged));
+				 musicSlider.AddValueChangedDelegate(new EZValueChangedDelegate(this.OnUIChanged));
 				   UnityEngine.Debug.Log("musicSlider ----------------------- musicSlider-----------");
 				  UnityEngine.Debug.Log("-----------"+PlayerPrefs.GetFloat("musicSlider"));
 			 }
