@@ -46,7 +46,7 @@ public class AudioSettings : MonoBehaviour {
 
 	// ui objects
 	UISlider sfxSlider, musicSlider;
-	GameObject gameplayPanel;
+	GameObject settingsPanel;
 
 	#endregion Fields
 
@@ -66,7 +66,7 @@ public class AudioSettings : MonoBehaviour {
 		UnityEngine.Debug.Log("-----------"+PlayerPrefs.GetFloat("sfxSlider"));
 		UnityEngine.Debug.Log("-----------"+PlayerPrefs.GetFloat("musicSlider"));
 		
-		gameplayPanel = GameObject.Find(SettingsPanelName);
+		settingsPanel = GameObject.Find(SettingsPanelName);
 
 		userSettings = GameObjUtil.GetComponent<UserSettings>( ".Guts" );
 		
@@ -78,12 +78,12 @@ public class AudioSettings : MonoBehaviour {
 		setSfxFlag = true;
 		setmusicFlag = true;
 		
-		Debug.Assert( gameplayPanel != null, "Unable to find '"+SettingsPanelName+"'!" );
+		Debug.Assert( settingsPanel != null, "Unable to find '"+SettingsPanelName+"'!" );
 		
-	if (gameplayPanel != null) {
-		Transform sliderXform = gameplayPanel.transform.FindChild(SfxSliderName);
-		if (sliderXform != null) {
-			 sfxSlider = GameObjUtil.GetComponent<UISlider>( sliderXform );
+	if (settingsPanel != null) {
+		Transform sfxSliderXform = settingsPanel.transform.FindChild(SfxSliderName);
+		if (sfxSliderXform != null) {
+			 sfxSlider = GameObjUtil.GetComponent<UISlider>( sfxSliderXform );
 			if(sfxSlider != null)
 			 {
 				 sfxSlider.AddValueChangedDelegate(new EZValueChangedDelegate(this.OnUIChanged));
@@ -91,9 +91,9 @@ public class AudioSettings : MonoBehaviour {
 				 UnityEngine.Debug.Log("-----------"+PlayerPrefs.GetFloat("sfxSlider"));
 			 }
 		 }
-		 Transform sliderXform1 = gameplayPanel.transform.Find(MusicSliderName);
-		 if (sliderXform1 != null) {
-			  musicSlider = GameObjUtil.GetComponent<UISlider>( sliderXform1 );
+		 Transform musicSliderXform = settingsPanel.transform.Find(MusicSliderName);
+		 if (musicSliderXform != null) {
+			  musicSlider = GameObjUtil.GetComponent<UISlider>( musicSliderXform );
 			 if(musicSlider != null)
 			 {
 				 musicSlider.AddValueChangedDelegate(new EZValueChangedDelegate(this.OnUIChanged));
