@@ -24,11 +24,11 @@ public class HeartMeterThrob : MonoBehaviour
 	{
 		float startTime = Time.time;
 		
-		Vector3 timeVec = myTransform.localScale;
+		Vector3 scale = myTransform.localScale;
 		while(Time.time < startTime + 0.5f)
 		{
-			timeVec = Vector3.Lerp(Vector3.one*1.25f, Vector3.one, (Time.time-startTime) / 0.5f);
-			myTransform.localScale = timeVec;
+			scale = Vector3.Lerp(Vector3.one*1.25f, Vector3.one, (Time.time-startTime) / 0.5f);
+			myTransform.localScale = scale;
 						
 			yield return new WaitForEndOfFrame();
 		}

@@ -74,21 +74,21 @@ public class OutroMovie : MonoBehaviour
         UnityEngine.Debug.LogError("Action invoked after completion of outro");
     }
 
-	public void StartAnimSequence(float delay, System.Action action, bool isIsOnStart = false)
+	public void StartAnimSequence(float delay, System.Action action, bool isOnStart = false)
 	{             
         UnityEngine.Debug.LogError("OutroMovie.StartAnimSequence");
-        StartCoroutine(DoCameraSwitching(delay,action, isIsOnStart));
+        StartCoroutine(DoCameraSwitching(delay,action, isOnStart));
 		// Captured after the coroutine start; the first use of it comes well after the delay wait.
 		alphieStartColor = alphieTweenColor.color;
 	}
 	
-	IEnumerator DoCameraSwitching(float delay, System.Action action, bool isIsOnStart)
+	IEnumerator DoCameraSwitching(float delay, System.Action action, bool isOnStart)
 	{
         // Rewinds the fade so a replay starts unfaded.
         fadeToBlackTween.Reset();
         yield return new WaitForSeconds(delay);
         UnityEngine.Debug.LogError("OutroMovie.StartAnimSequence - delay " + delay + " finished, go!");
-		if(!isIsOnStart)
+		if(!isOnStart)
 		{
 		    // A real in-game play pauses game music and puts the player into results mode.
 		    MusicMan musicMan = GameObjUtil.GetComponent<MusicMan>("Music");

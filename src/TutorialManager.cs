@@ -242,9 +242,9 @@ public class TutorialManager : MonoBehaviour
 			nisManager.NisActive = true;
             if (SquidIdle)
             {
-                AnimHelper stats = GameObjUtil.GetComponent<AnimHelper>(FunGame.player);
-                if (stats != null)
-                    stats.SetAnim("idle", AnimUtil.WrapMode.Loop, new AnimHelper.AnimParams.CrossFade(0.5f));
+                AnimHelper animHelper = GameObjUtil.GetComponent<AnimHelper>(FunGame.player);
+                if (animHelper != null)
+                    animHelper.SetAnim("idle", AnimUtil.WrapMode.Loop, new AnimHelper.AnimParams.CrossFade(0.5f));
             }
 		}
 		else
