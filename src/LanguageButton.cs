@@ -25,12 +25,12 @@ public class LanguageButton : MonoBehaviour
         Debug.Log(string.Format("Application.systemLanguage:{0}", Application.systemLanguage));
         if (!PlayerPrefs.HasKey("Language"))
         {
-            SystemLanguage Lan = Application.systemLanguage;
+            SystemLanguage systemLanguage = Application.systemLanguage;
             // Matches by enum name. If no listed entry shares the system language's name,
             // m_currentLanguage keeps the enum's zero value.
             foreach (LocalizationManager.AlphieSystemLanguage key in m_languages)
             {
-                if (Lan.ToString() == key.ToString())
+                if (systemLanguage.ToString() == key.ToString())
                 {
                     m_currentLanguage = key;
                 }
@@ -56,10 +56,10 @@ public class LanguageButton : MonoBehaviour
     public static LocalizationManager.AlphieSystemLanguage GetLanguage()
     {
         // Fallback order: saved name, then system language, then ChineseSimplified.
-        string Lan = PlayerPrefs.GetString("Language");
+        string savedLanguage = PlayerPrefs.GetString("Language");
         foreach (LocalizationManager.AlphieSystemLanguage key in m_languages)
         {
-            if (Lan == key.ToString())
+            if (savedLanguage == key.ToString())
                 return key;
         }
         foreach (LocalizationManager.AlphieSystemLanguage key in m_languages)
@@ -89,24 +89,24 @@ public class LanguageButton : MonoBehaviour
 
     void Click()
     {
-        int tempLanguageIndex = 0 ;
-        bool tempFlag = false;
+        int currentLanguageIndex = 0 ;
+        bool found = false;
         foreach (LocalizationManager.AlphieSystemLanguage key in LanguageButton.m_languages)
         {
             if (m_currentLanguage == key)
             {
-                tempFlag = true;
+                found = true;
                 break;
             }
-            tempLanguageIndex++;
+            currentLanguageIndex++;
         }
         // A current language missing from the list leaves the choice unchanged.
-        if (tempFlag == false)
+        if (found == false)
         {
             return;
         }
 
-        int targetLanguageIndex = tempLanguageIndex + 1;
+        int targetLanguageIndex = currentLanguageIndex + 1;
         if (targetLanguageIndex >= m_languages.Length)
         {
             targetLanguageIndex = 0;
