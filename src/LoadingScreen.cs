@@ -91,10 +91,10 @@ public class LoadingScreen : MonoBehaviour
 				if (Default.Background != null)
 					yield return Default.Background;
 
-				foreach (var old in Overrides)
+				foreach (var levelOverride in Overrides)
 				{
-					if (old.Background != null)
-						yield return old.Background;
+					if (levelOverride.Background != null)
+						yield return levelOverride.Background;
 				}
 			}
 		}
@@ -106,10 +106,10 @@ public class LoadingScreen : MonoBehaviour
 				if (Default.Picture != null)
 					yield return Default.Picture;
 
-				foreach (var old in Overrides)
+				foreach (var levelOverride in Overrides)
 				{
-					if (old.Picture != null)
-						yield return old.Picture;
+					if (levelOverride.Picture != null)
+						yield return levelOverride.Picture;
 				}
 			}
 		}
@@ -254,21 +254,21 @@ public class LoadingScreen : MonoBehaviour
 		var backgrounds = new HashSet<Renderer>();
 		var pictures = new HashSet<Renderer>();
 
-		foreach (var wld in Worlds)
+		foreach (var world in Worlds)
 		{
-			backgrounds.UnionWith(wld.Backgrounds);
-			pictures.UnionWith(wld.Pictures);
+			backgrounds.UnionWith(world.Backgrounds);
+			pictures.UnionWith(world.Pictures);
 		}
 
 		// Hides every possible background and picture before showing the chosen ones, so nothing
 		// from a previous load stays visible.
-		foreach (var old in backgrounds)
+		foreach (var background in backgrounds)
 		{
-			old.gameObject.SetActive(false);
+			background.gameObject.SetActive(false);
 		}
-		foreach (var old in pictures)
+		foreach (var picture in pictures)
 		{
-			old.gameObject.SetActive(false);
+			picture.gameObject.SetActive(false);
 		}
 
 		// Falls back to Occasion.In when there is no scene info.
