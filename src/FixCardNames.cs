@@ -64,7 +64,7 @@ public class FixCardNames : MonoBehaviour
             if(LocalizationManager.Instance == null) return;
 
             // Find all the languages and names to include
-            FixLanguageName fln = FixNames.SingleOrDefault(fln2 => fln2.Language == LocalizationManager.Instance.CurrentLanguage && fln2.NameId == spriteText.LocalizationID);
+            FixLanguageName fln = FixNames.SingleOrDefault(entry => entry.Language == LocalizationManager.Instance.CurrentLanguage && entry.NameId == spriteText.LocalizationID);
 
             // If valid
             if(fln != null)

@@ -61,13 +61,13 @@ public class InAppPurchaseProvider : MonoBehaviour
             }
             else
             {
-                GameObject obj2 = GameObject.Find("Game");
-                if (obj2 != null)
+                GameObject gameObj = GameObject.Find("Game");
+                if (gameObj != null)
                 {
-                    Game component = obj2.GetComponent<Game>();
-                    if ((component != null) && (component.mainMenuDialog != null))
+                    Game game = gameObj.GetComponent<Game>();
+                    if ((game != null) && (game.mainMenuDialog != null))
                     {
-                        dialog = component.mainMenuDialog;
+                        dialog = game.mainMenuDialog;
                     }
                 }
             }
