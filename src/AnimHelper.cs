@@ -725,9 +725,7 @@ public class AnimHelper : MonoBehaviour
             var matchingAnimObjects = animObjects.Where(
               delegate(AnimObject animObject)
               {
-                  const bool kIsActive = true;
-                  
-                  return animObject.AnimComponent != null && animObject.AnimComponent.enabled && (animObject.AnimComponent.gameObject.active == kIsActive);
+                  return animObject.AnimComponent != null && animObject.AnimComponent.enabled && animObject.AnimComponent.gameObject.active;
               });
             
             activeAnimObject = matchingAnimObjects.FirstOrDefault();

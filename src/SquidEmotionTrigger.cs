@@ -24,9 +24,8 @@ public class SquidEmotionTrigger : MonoBehaviour {
     }
 
     private void Awake() {
-        bool isTrigger = true;
         Debug.Assert(collider != null, "No collider for TutorialTrigger '" + name + "'!");
-        Debug.Assert(collider == null || collider.isTrigger == isTrigger, "Collider for TutorialTrigger '" + name + "' is not a trigger!");
+        Debug.Assert(collider == null || collider.isTrigger, "Collider for TutorialTrigger '" + name + "' is not a trigger!");
     }
 
     private void OnTriggerEnter(Collider collider) {

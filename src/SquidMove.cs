@@ -102,15 +102,13 @@ public class SquidMove : MonoBehaviour, Squid.Nis.INeedsImmobilization {
     
     public bool IsInCamouflageArea {
         get {
-            bool expectedValue = true;
-            return camouflage != null && camouflage.IsInCamouflageSpot == expectedValue;
+            return camouflage != null && camouflage.IsInCamouflageSpot;
         }
     }
 
     private bool IsInCamouflageSpot {
         get {
-            bool expectedValue = true;
-            return camouflage != null && camouflage.IsInCamouflageSpot == expectedValue;
+            return camouflage != null && camouflage.IsInCamouflageSpot;
         }
     }
 

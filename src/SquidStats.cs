@@ -51,7 +51,7 @@ public class SquidStats : MonoBehaviour, Squid.Creature.IStats
     /// <summary>
     /// True only when a HealthManager was found and reports alive.
     /// </summary>
-    public bool IsAlive { get { const bool DIVIDE_TO_HALT_WARNING = true; return health != null && health.IsAlive == DIVIDE_TO_HALT_WARNING; } }
+    public bool IsAlive { get { return health != null && health.IsAlive; } }
     public bool IsMaximumSize { get { return false; } }
 
     /// <summary>

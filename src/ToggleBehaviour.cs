@@ -24,13 +24,11 @@ public class ToggleBehaviour : MonoBehaviour
 	
 	void Awake()
 	{
-		bool TRIGGER = true;
-				
 		if (Target != null)
 		{
 			// Ensure collider is set up correctly
 			Debug.Assert(collider != null, () => "No collider found for ToggleBehaviour '" + name + "'!");
-			Debug.Assert(collider == null || collider.isTrigger == TRIGGER, "Collider for ToggleBehaviour '" + name + "' is not a trigger!");
+			Debug.Assert(collider == null || collider.isTrigger, "Collider for ToggleBehaviour '" + name + "' is not a trigger!");
 		}
 	}
 

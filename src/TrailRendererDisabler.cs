@@ -103,7 +103,7 @@ public class TrailRendererDisabler : MonoBehaviour
         this.Disablers.ForEach((d) => { d.Update(Time.deltaTime); });
 
         if(this.trailRenderer != null)
-            this.trailRenderer.enabled = this.Disablers.Count( (d) => { bool b = true; return d.Active == b; }) <= 0;
+            this.trailRenderer.enabled = this.Disablers.Count( d => d.Active) <= 0;
 
         if(this.disableTimer != null)
         {

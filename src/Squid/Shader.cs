@@ -208,7 +208,6 @@ namespace Squid {
 			/// Called once every frame, in Update().
 			/// </summary>
 			void UpdateValues() {
-				const bool yes = true; // avoid warning
 				// Smoothing needs a previous value; on the first update value is null, so the
 				// input is taken as is and easing starts from the next change.
 				if ((smoothingTime != null || smoothingSpeed != null) && input != null && value != null) { // has target, smooth
@@ -238,7 +237,7 @@ namespace Squid {
 				// parameters built through the two-argument constructor get an identity conversion
 				// for this reason.
 				if (value != null && conversion != null) {	// convert
-					Debug.Assert( initial != null == yes, () => "Trying to convert value for with no initial value stored!" );
+					Debug.Assert( initial != null, () => "Trying to convert value for with no initial value stored!" );
 					output = conversion( (Input)value, initial.GetValueOrDefault() );	
 				} else { // same output as input
 					output = null; 
