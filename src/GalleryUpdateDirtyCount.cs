@@ -40,7 +40,7 @@ public class GalleryUpdateDirtyCount : MonoBehaviour {
 				
 				circle.transform.localScale = new Vector3(scale, scale, 1.0f);
 			}else if(Time.time > m_endAnimTime){
-				circle.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+				circle.transform.localScale = Vector3.one;
 			}
 			
 			number.SetActive(true);

@@ -1122,7 +1122,7 @@ public class SquidMove : MonoBehaviour, Squid.Nis.INeedsImmobilization {
 
     public void ResultsMode() {
         m_moveController.EnableUser();
-        m_moveController.UpdateCurrentForce(new Vector3(0, 0, 0));
+        m_moveController.UpdateCurrentForce(Vector3.zero);
         m_moveController.Freeze();
         m_moveController.ClearForceToFacing();
         gameObject.SetActive(false);

@@ -7,7 +7,7 @@ public class TreasureTracker : MonoBehaviour
 {
 	public GameObject FocusObject;
 	public float Dist = 5.0f;
-	public Color TreasureColor = new Color(1f,1f,1f,1f);
+	public Color TreasureColor = Color.white;
 
 	// Use this for initialization
 	void Start()
