@@ -23,14 +23,14 @@ public class FunSpawner : MonoBehaviour
 			float r = (float)rnd.NextDouble() * Radius;
 			float ang = (float)rnd.NextDouble() * 360.0f;
 
-			Vector3 v3 = new Vector3 (1.0f, 0.0f, 0.0f);
+			Vector3 offset = Vector3.right;
 					// Rotating about Z scatters the points in the XY plane around the spawner.
-					v3 = Quaternion.Euler (0.0f, 0.0f, ang) * v3;
-					v3 *= r;
+					offset = Quaternion.Euler (0.0f, 0.0f, ang) * offset;
+					offset *= r;
 
 			Instantiate (
 				SpawnedObject, 
-				transform.position + v3,
+				transform.position + offset,
 				Quaternion.identity);
 		}
 	}

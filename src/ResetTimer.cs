@@ -55,7 +55,7 @@ public class ResetTimer : MonoBehaviour
 		
 		if ( Time.time >= m_resetTime + NIS_TIME && m_fadeObject == null )
 		{
-			m_fadeObject = Instantiate( Resources.Load( "ScreenFX/FadeToBlack" ), Camera.main.transform.position + new Vector3( 0, 0, 1 ), Quaternion.identity ) as GameObject;
+			m_fadeObject = Instantiate( Resources.Load( "ScreenFX/FadeToBlack" ), Camera.main.transform.position + Vector3.forward, Quaternion.identity ) as GameObject;
 		}
 		
 		// Runs once: the deadline is then cleared, so the timer waits for the next Go.
